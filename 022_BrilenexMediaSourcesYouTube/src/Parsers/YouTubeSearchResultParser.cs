@@ -1,0 +1,121 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using Brilenex.Framework;
+using Brilenex.MediaSources.YouTube.Builders;
+using Brilenex.MediaSources.YouTube.Models;
+using Brilenex.MediaSources.YouTube.Models.Converters;
+using Newtonsoft.Json.Linq;
+using Brilenex.MediaSources.Enums;
+
+namespace Brilenex.MediaSources.YouTube.Parsers
+{
+    /// <summary>
+    /// Flattens a search response into one list of videos, playlists and channels, tagged by
+    /// UrlCheckResult so callers can tell the kinds apart.
+    /// </summary>
+    public class YouTubeSearchResultParser : IYouTubeSearchResultParser
+    {
+        private const string TrackTokenName = "videoRenderer";
+
+        private readonly IYouTubeTrackParser _youTubeTrackParser;
+        private readonly IYouTubePlaylistParser _youTubePlaylistParser;
+        private readonly IYouTubeChannelParser _youTubeChannelParser;
+        private readonly IYouTubeUrlBuilder _youTubeUrlBuilder;
+
+        public YouTubeSearchResultParser(IYouTubeTrackParser youTubeTrackParser, IYouTubePlaylistParser youTubePlaylistParser, IYouTubeChannelParser youTubeChannelParser, IYouTubeUrlBuilder youTubeUrlBuilder)
+        {
+            _youTubeTrackParser = youTubeTrackParser;
+            _youTubePlaylistParser = youTubePlaylistParser;
+            _youTubeChannelParser = youTubeChannelParser;
+            _youTubeUrlBuilder = youTubeUrlBuilder;
+        }
+
+        public IReadOnlyCollection<YouTubeSearchResultItem> GetYouTubeItems(JObject jsonJObject)
+        {
+            //According to YouTube classification, the track type is "video"
+            var items = new List<YouTubeSearchResultItem>();
+
+            // Collects every entry of any itemSectionRenderer.contents array at any depth, so
+            // results spread over several sections end up in one list.
+            var token = jsonJObject
+                .SelectTokens("$..itemSectionRenderer.contents")
+                .SelectMany(w => w.Children())
+                .Select(w => w.ToObject<JObject>()).ToArray();
+
+            foreach (var innerToken in token)
+            {
+                // Only the first property name picks the kind. An empty entry has no property and
+                // is skipped.
+                var token0 = innerToken.Properties().FirstOrDefault();
+                if (token0 == null)
+                    continue;
+                var name0 = token0.Name;
+
+                // A shelf and a single video both go to the track parser under the videoRenderer
+                // name, so videos nested inside a shelf are picked up too.
+                if (name0.IsMatchingIgnoreCase("shelfRenderer") || name0.IsMatchingIgnoreCase(TrackTokenName))
+                {
+                    // Videos without an id are already dropped by the track parser.
+                    var youTubeTrack = _youTubeTrackParser.GetTracksFromJObject(innerToken, TrackTokenName).ToArray();
+                    items.AddRange(youTubeTrack
+                        .Select(w => new YouTubeSearchResultItem(
+                            w.Id,
+                            w.Duration,
+                            w.Title,
+                            w.ThumbnailLink,
+                            w.Uploader,
+                            _youTubeUrlBuilder.GetVideoUrl(w.Id),
+                            MediaSourceUrlCheckResult.VideoUrl,
+                            w.ViewCount,
+                            subscriberCountText: String.Empty,
+                            descriptionSnippet: w.DescriptionSnippet))
+                    );
+                }
+                else if (name0.IsMatchingIgnoreCase("playlistRenderer"))
+                {
+                    // Playlists have no duration or views here, so both are zero. The header track
+                    // count becomes VideoCount.
+                    var youTubeTracks = _youTubePlaylistParser.GetPlayListsFromJObject(innerToken).ToArray();
+                    items.AddRange(youTubeTracks.Select(w =>
+                        new YouTubeSearchResultItem(id: w.Id,
+                            duration: TimeSpan.Zero,
+                            title: w.Title,
+                            thumbnailLink: w.ThumbnailLink,
+                            uploader: String.Empty,
+                            url: w.Url,
+                            MediaSourceUrlCheckResult.PlaylistUrl,
+                            viewCount: 0,
+                            videoCount: w.HeaderTrackCount,
+                            subscriberCountText: String.Empty,
+                            descriptionSnippet: w.DescriptionSnippet)
+                    ));
+
+                }
+                else if (name0.IsMatchingIgnoreCase("channelRenderer"))
+                {
+                    // The subscriber count stays as display text and is not parsed.
+                    var youTubeTracks = _youTubeChannelParser.GetChannelsFromJObject(innerToken).ToArray();
+                    items.AddRange(youTubeTracks.Select(w =>
+                        new YouTubeSearchResultItem(id: w.Id,
+                            duration: TimeSpan.Zero,
+                            title: w.Title,
+                            thumbnailLink: w.ThumbnailLink,
+                            uploader: String.Empty,
+                            url: w.Url,
+                            MediaSourceUrlCheckResult.ChannelUrl,
+                            viewCount: 0,
+                            videoCount: w.VideoCount,
+                            subscriberCountText: w.SubscriberCountText,
+                            descriptionSnippet: w.DescriptionSnippet)
+                    ));
+                }
+            }
+            // Other renderer kinds are ignored. The order follows the response, and the list is
+            // empty when nothing matched.
+            return items;
+        }
+
+
+    }
+}
