@@ -18,12 +18,12 @@ public class JsonStorageProvider : IJsonStorageProvider
     private readonly string _jsonFilePath;
 
     /// <summary>
-    /// ReadAhead lets the "$type"/"$values" keys bind as ordinary properties wherever they appear;
+    /// Ignore lets the "$type"/"$values" keys bind as ordinary properties wherever they appear;
     /// DateParseHandling.None keeps dates as strings until the converter reads them as UTC.
     /// </summary>
     private static readonly JsonSerializerSettings JsonSerializerSettings = new()
         {
-            MetadataPropertyHandling = MetadataPropertyHandling.ReadAhead,
+            MetadataPropertyHandling = MetadataPropertyHandling.Ignore,
             DateParseHandling = DateParseHandling.None,
             Converters = { new IsoDateTimeConverter { DateTimeStyles = System.Globalization.DateTimeStyles.AssumeUniversal } }
     };

@@ -8,6 +8,7 @@ using Brilenex.JsonStorage.Models;
 using Brilenex.Convert.Models;
 using Brilenex.Framework;
 using Brilenex.Framework.Collections;
+using Brilenex.MediaSources.Enums;
 using Brilenex.MediaSources.Exceptions;
 using Brilenex.Storage.Builders;
 using Brilenex.Storage.Models;
@@ -114,15 +115,15 @@ namespace Brilenex.Storage
 
         /// <summary>
         /// Recursive: each entry of the source becomes a child of the entity built for its owner. A
-        /// source type with no matching MediaTaskType name, compared case-insensitively, aborts the
-        /// whole add before anything is saved.
+        /// video becomes a Single task; any other source type with no matching MediaTaskType name,
+        /// compared case-insensitively, aborts the whole add before anything is saved.
         /// </summary>
         private MediaTaskEntity AddMediaTaskEntity(MediaContext dbContext, MediaSourceInfo mediaSourceInfo,
             ConversionFormat conversionFormat, ConversionParameters conversionParameters,
             MediaTaskEntity parent = null)
         {
             // convert source type
-            if (!Enum.TryParse(mediaSourceInfo.Type.ToString(), true, out MediaTaskType mediaTaskType))
+            if (!Enum.TryParse(mediaSourceInfo.Type == MediaSourceType.Video ? nameof(MediaTaskType.Single) : mediaSourceInfo.Type.ToString(), true, out MediaTaskType mediaTaskType))
                 throw new MediaSourceException(mediaSourceInfo.Url, "This source is not supported yet");
 
             // add main entoty
@@ -383,7 +384,7 @@ namespace Brilenex.Storage
             MediaTaskEntity parent = null)
         {
             // convert source type
-            if (!Enum.TryParse(jsonMediaSourceInfo.Type.ToString(), true, out MediaTaskType mediaTaskType))
+            if (!Enum.TryParse(jsonMediaSourceInfo.Type == MediaSourceType.Video ? nameof(MediaTaskType.Single) : jsonMediaSourceInfo.Type.ToString(), true, out MediaTaskType mediaTaskType))
                 throw new MediaSourceException(jsonMediaSourceInfo.Url, "This source is not supported yet");
             
             _mediaTaskConditionBuilder.ConvertDownloadStatus(jsonMediaSourceInfo, out MediaTaskState state, out MediaTaskStatus status);

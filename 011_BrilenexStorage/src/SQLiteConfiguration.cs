@@ -17,6 +17,7 @@ namespace Brilenex.Storage
             // The EF6 factory supplies the provider services through GetService; the cast requires
             // that it returns DbProviderServices.
             SetProviderServices("System.Data.SQLite", (System.Data.Entity.Core.Common.DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(System.Data.Entity.Core.Common.DbProviderServices)));
+            SetProviderFactoryResolver(new SQLiteProviderFactoryResolver());
         }
     }
 }

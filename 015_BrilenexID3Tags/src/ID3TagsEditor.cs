@@ -154,18 +154,14 @@ namespace Brilenex.ID3Tags
             // "a.mp3" and "a.flac" share "a.jpg".
             var coverPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(filename) + ".jpg");
 
-            // If that temporary file already exists it is reused as is, and coverUrl is not
-            // fetched again.
-            if (!System.IO.File.Exists(coverPath))
-            {
-                var result = await this._previewDownloader.TryDownloadImageToFileAsync(coverUrl, coverPath).ConfigureAwait(false);
+            // The cover is fetched every time, overwriting a file left there by an earlier call.
+            var result = await this._previewDownloader.TryDownloadImageToFileAsync(coverUrl, coverPath).ConfigureAwait(false);
 
-                // If the download fails, the existing cover art is left unchanged and no exception
-                // is raised.
-                if (result.IsFaulted)
-                {
-                    coverPath = null;
-                }
+            // If the download fails, the existing cover art is left unchanged and no exception
+            // is raised.
+            if (result.IsFaulted)
+            {
+                coverPath = null;
             }
 
             if (!coverPath.IsNullOrEmpty())

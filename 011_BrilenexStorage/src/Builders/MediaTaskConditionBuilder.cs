@@ -16,38 +16,38 @@ namespace Brilenex.Storage.Builders
             out Models.MediaTaskStatus status
         )
         {
-            // A media file with a recorded error counts as an error no matter what its download
-            // status is. Non-file sources skip this check.
-            if (!jsonMediaSourceInfo.LastError.IsNullOrWhiteSpace() && jsonMediaSourceInfo.Type == MediaSourceType.MediaFile)
+            // A video with a recorded error counts as an error no matter what its download
+            // status is. Other sources skip this check.
+            if (!jsonMediaSourceInfo.LastError.IsNullOrWhiteSpace() && jsonMediaSourceInfo.Type == MediaSourceType.Video)
             {
                 state = Models.MediaTaskState.Error;
                 status = Models.MediaTaskStatus.Wait;
                 return;
             }
 
-            if (jsonMediaSourceInfo.Type == MediaSourceType.MediaFile)
+            if (jsonMediaSourceInfo.Type == MediaSourceType.Video)
             {
                 switch (jsonMediaSourceInfo.DownloadStatus)
                 {
-                    // Downloads that were in progress or queued resume as paused and waiting, not
-                    // as running.
-                    case DownloadStatus.Stopping:
-                    case DownloadStatus.Stopped:
-                    case DownloadStatus.ToDownload:
+                    // Downloads that were in progress, paused or queued resume as paused and
+                    // waiting, not as running.
+                    case DownloadStatus.Pausing:
+                    case DownloadStatus.Paused:
+                    case DownloadStatus.Waiting:
                     case DownloadStatus.Downloading:
                         status = Models.MediaTaskStatus.Wait;
                         state = Models.MediaTaskState.Pause;
                         break;
 
-                    case DownloadStatus.Downloaded:
+                    case DownloadStatus.Ready:
                         status = Models.MediaTaskStatus.Done;
                         state = Models.MediaTaskState.Ok;
                         break;
 
-                    // Downloads that need checking or that cannot use multi-chunk download are
-                    // treated as errors waiting to be retried.
-                    case DownloadStatus.ToCheck:
-                    case DownloadStatus.MultiChunksProhibited:
+                    // Downloads that failed or lost their connection are treated as errors
+                    // waiting to be retried.
+                    case DownloadStatus.Error:
+                    case DownloadStatus.ConnectionLost:
                         status = Models.MediaTaskStatus.Wait;
                         state = Models.MediaTaskState.Error;
                         break;
@@ -61,7 +61,7 @@ namespace Brilenex.Storage.Builders
             }
             else
             {
-                // Non-file sources, such as playlists, always start as Ok and waiting.
+                // Other sources, such as playlists, always start as Ok and waiting.
                 status = Models.MediaTaskStatus.Wait;
                 state = Models.MediaTaskState.Ok;
             }
