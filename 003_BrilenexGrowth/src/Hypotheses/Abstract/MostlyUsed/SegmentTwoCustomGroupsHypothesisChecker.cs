@@ -1,5 +1,6 @@
 using Brilenex.Apis.Responses;
 using Brilenex.Framework;
+using Brilenex.Framework.Collections;
 using Brilenex.Growth.Analytics;
 using Brilenex.Growth.Audience;
 using Brilenex.Growth.Audience.Models;
