@@ -26,7 +26,7 @@ public class YoutubeHost : IMediaSource
 	private readonly IYouTubeUrlBuilder _youTubeUrlBuilder;
 	private readonly IYouTubeChannelProvider _youTubeChannelProvider;
 
-	public MediaSourceHostType HostType => MediaSourceHostType.Youtube;
+	public MediaSourceHostType HostType => MediaSourceHostType.YouTube;
 
 	public YoutubeHost(
 		IYouTubeMediaInfoProvider youTubeMediaInfoProvider,
@@ -206,7 +206,7 @@ public class YoutubeHost : IMediaSource
 			
 			// HD means a combined audio+video stream above 480 lines exists, regardless of which
 			// stream is picked.
-			bool isHd = downloadInfos.Any(s => s.AdaptiveType == AdaptiveType.Both && s.Resolution > 480);
+			bool isHd = downloadInfos.Any(s => s.AdaptiveType == AdaptiveType.None && s.Resolution > 480);
 
 			YouTubeVideoDownloadInfo? videoDownloadInfo = null;
 			if (!format.IsAudio())

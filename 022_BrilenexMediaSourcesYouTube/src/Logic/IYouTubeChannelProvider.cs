@@ -9,13 +9,13 @@ namespace Brilenex.MediaSources.YouTube.Logic
     public interface IYouTubeChannelProvider
     {
         /// <summary>
-        /// The original URL is passed alongside the id; urlType defaults to Value when the caller
-        /// has not classified the link.
+        /// The original URL is passed alongside the id; urlType defaults to IdFromUrl (the id is a
+        /// channel id); any other value reads the user page of the original URL.
         /// </summary>
         Task<string> GetChannelTitleAsync(
             string id,
             string originalUrl,
-            MediaSourceUrlCheckResult urlType = MediaSourceUrlCheckResult.Value);
+            MediaSourceUrlCheckResult urlType = MediaSourceUrlCheckResult.IdFromUrl);
 
         Task<string> GetChannelIdAsync(string channelName);
     }

@@ -141,7 +141,7 @@ namespace Brilenex.MediaSources.YouTube.Parsers
                     return ytInitialPlayerResponse;
                 }
 
-                return JObject.Parse($"{{args:{{raw_player_response:{ytInitialPlayerResponse}}}}}");
+                return JObject.Parse($"{{args:{{raw_player_response:{ytInitialPlayerResponse.Value}}}}}");
             }
             catch (Exception exception)
             {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Brilenex.Framework;
 using Brilenex.MediaSources.YouTube.Builders;
 using Brilenex.MediaSources.YouTube.Models;
-using Brilenex.MediaSources.YouTube.Models.Converters;
 using Newtonsoft.Json.Linq;
 using Brilenex.MediaSources.Enums;
 
