@@ -1,0 +1,22 @@
+namespace Brilenex.MediaSources.Models
+{
+    /// <summary>
+    /// The streams to download for one video: a video stream (which may carry the audio too) and
+    /// a separate audio stream when the video has none. Either may be null.
+    /// </summary>
+    public class CombinedDownloadMediaInfo
+    {
+        public CombinedDownloadMediaInfo(string url, DownloadMediaInfo videoStream, DownloadMediaInfo audioStream = null)
+        {
+            Url = url;
+            VideoStream = videoStream;
+            AudioStream = audioStream;
+        }
+
+        public string Url { get; }
+
+        public DownloadMediaInfo VideoStream { get; }
+
+        public DownloadMediaInfo AudioStream { get; }
+    }
+}
