@@ -47,10 +47,10 @@ namespace Brilenex.MediaSources.Vimeo.Providers
             _httpClient = new HttpClient(handler);
             
             // These headers are sent with every request made by this client.
-            _httpClient.DefaultRequestHeaders.Add(HttpRequestHeader.UserAgent.ToString(), UserAgent);
-            _httpClient.DefaultRequestHeaders.Add(HttpRequestHeader.Accept.ToString(), Accept);
-            _httpClient.DefaultRequestHeaders.Add(HttpRequestHeader.AcceptLanguage.ToString(), AcceptLanguage);
-            _httpClient.DefaultRequestHeaders.Add(HttpRequestHeader.AcceptEncoding.ToString(), AcceptEncoding);
+            _httpClient.DefaultRequestHeaders.Add("User-Agent", UserAgent);
+            _httpClient.DefaultRequestHeaders.Add("Accept", Accept);
+            _httpClient.DefaultRequestHeaders.Add("Accept-Language", AcceptLanguage);
+            _httpClient.DefaultRequestHeaders.Add("Accept-Encoding", AcceptEncoding);
             
             SecurityProtocolHelper.Setup();
         }
