@@ -1,14 +1,19 @@
 // Stand-in web server for the outside servers the libraries call (backend API, licence service, Paddle,
 // fixer.io, media sites, time service ...). It answers only from files in its input folder, refuses every
 // licence request and records each request. Listens on 127.0.0.1 over a TcpListener; plain-http proxy
-// requests (absolute URI, as Mono sends them under http_proxy) are served from the same folder.
+// requests (absolute URI, as Mono sends them under http_proxy) are served from the same folder, and so
+// are https requests sent through it as a proxy (https_proxy): it answers CONNECT and speaks TLS with the
+// certificate that make-cert.sh makes (STANDIN_CERT_DIR, else ~/.standin).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Diagnostics;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -34,6 +39,7 @@ namespace StandIn
         private readonly string _folder;
         private readonly TcpListener _listener;
         private readonly List<RecordedRequest> _requests = new List<RecordedRequest>();
+        private static readonly Lazy<X509Certificate2> Certificate = new Lazy<X509Certificate2>(LoadCertificate);
 
         public StandInServer(string inputFolder, int port = 0)
         {
@@ -88,7 +94,14 @@ namespace StandIn
         private void Serve(TcpClient client)
         {
             using (client)
-            using (var stream = new BufferedStream(client.GetStream()))
+            {
+                Serve(client.GetStream(), null);
+            }
+        }
+
+        private void Serve(Stream connection, string tunnelHost)
+        {
+            using (var stream = new BufferedStream(connection))
             {
                 try
                 {
@@ -98,6 +111,21 @@ namespace StandIn
                         return;
                     }
                     var parts = requestLine.Split(' ');
+                    if (parts[0] == "CONNECT" && parts.Length > 1)
+                    {
+                        while (!string.IsNullOrEmpty(ReadLine(stream)))
+                        {
+                        }
+                        Write(stream, "HTTP/1.1 200 Connection established\r\n\r\n");
+                        var tls = new SslStream(stream);
+                        tls.AuthenticateAsServer(Certificate.Value, false, System.Security.Authentication.SslProtocols.Tls12, false);
+                        Serve(tls, parts[1].Split(':')[0]);
+                        return;
+                    }
+                    if (tunnelHost != null && parts.Length > 1 && parts[1].StartsWith("/", StringComparison.Ordinal))
+                    {
+                        parts[1] = "https://" + tunnelHost + parts[1];
+                    }
                     var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                     string line;
                     while (!string.IsNullOrEmpty(line = ReadLine(stream)))
@@ -119,7 +147,7 @@ namespace StandIn
                     stream.Write(response, 0, response.Length);
                     stream.Flush();
                 }
-                catch (IOException)
+                catch (Exception e) when (e is IOException || e is System.Security.Authentication.AuthenticationException)
                 {
                     // the client went away
                 }
@@ -131,14 +159,15 @@ namespace StandIn
             headers.TryGetValue("Host", out var host);
             var keyPrefix = "";
             var fileFolder = _folder;
-            if (target.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && Uri.TryCreate(target, UriKind.Absolute, out var absolute))
+            if ((target.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || target.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                && Uri.TryCreate(target, UriKind.Absolute, out var absolute))
             {
                 host = host ?? absolute.Authority;
                 target = absolute.PathAndQuery;
                 // A proxied request to this server itself is served as a direct one.
                 if (!(absolute.IsLoopback && absolute.Port == Port))
                 {
-                    keyPrefix = "http://" + absolute.Authority;
+                    keyPrefix = absolute.Scheme + "://" + absolute.Authority;
                     fileFolder = Path.Combine(_folder, absolute.Host);
                 }
             }
@@ -217,6 +246,22 @@ namespace StandIn
                 }
             }
             return Response(status, ((HttpStatusCode)status).ToString(), contentType ?? "application/octet-stream", content, method, extra.ToString());
+        }
+
+        private static X509Certificate2 LoadCertificate()
+        {
+            var folder = Environment.GetEnvironmentVariable("STANDIN_CERT_DIR");
+            folder = string.IsNullOrEmpty(folder) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".standin") : folder;
+            var pfx = Path.Combine(folder, "stand-in.pfx");
+            if (!File.Exists(pfx))
+            {
+                var script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "make-cert.sh");
+                using (var process = Process.Start(new ProcessStartInfo("bash", "\"" + script + "\" \"" + folder + "\"") { UseShellExecute = false }))
+                {
+                    process.WaitForExit();
+                }
+            }
+            return new X509Certificate2(pfx, "");
         }
 
         private JToken FindRoute(string method, string path, string query)
