@@ -17,5 +17,16 @@ namespace Brilenex.Apis
         /// User-Agent header.
         /// </summary>
         public static readonly string ApiAppName = "YouTubeDownloaderWindowsRedesign";
+
+        /// <summary>
+        /// Path key and stamp key of the search-partner lookup service.
+        /// </summary>
+        public static readonly string SearchPartnersApiKey = "YOUR_SEARCH_PARTNERS_API_KEY";
+        public static readonly string SearchPartnersPrivateKey = "YOUR_SEARCH_PARTNERS_PRIVATE_KEY";
+
+        /// <summary>
+        /// How many days back the search add-on's last use still counts.
+        /// </summary>
+        public static readonly int MaxDaysForSearchLicense = 14;
     }
 }
