@@ -97,11 +97,11 @@ public static class YoutubeUrlValidator
 		@"(?:https?://)?(?:youtu\.be|(?:\w+\.)?youtube(?:-nocookie|kids)?\.com|(?:www\.)?invidio\.us)/(@[0-9A-Za-z_-]+)/?";
 
 	/// <summary>
-	/// Group 2 is the user name; reserved paths such as watch, results, shorts, embed and channel
-	/// are excluded so they are not read as user names.
+	/// Group 2 is the user name; reserved paths such as watch, results, shorts, embed, v, e and
+	/// channel are excluded so they are not read as user names.
 	/// </summary>
 	private const string UrlUserValidationPattern =
-		@"(?:(?:(?:https?://)?(?:\w+\.)?youtube(?:-nocookie|kids)?\.com/(?!embed/|channel/|playlist)(?:(user|c)/)?(?!(?:attribution_link|shorts|watch|results|search|shared)(?:$|[^a-z_A-Z0-9%-])))|ytuser:)(?!feed/|c/|user/)([A-Za-z0-9_%-]+)(?:$|/)";
+		@"(?:(?:(?:https?://)?(?:\w+\.)?youtube(?:-nocookie|kids)?\.com/(?!embed/|channel/|playlist)(?:(user|c)/)?(?!(?:attribution_link|shorts|watch|results|search|shared|v|e)(?:$|[^a-z_A-Z0-9%-])))|ytuser:)(?!feed/|c/|user/)([A-Za-z0-9_%-]+)(?:$|/)";
 				
 	/// <summary>
 	/// Fallback for names outside the ASCII character set, matched only when followed by a known

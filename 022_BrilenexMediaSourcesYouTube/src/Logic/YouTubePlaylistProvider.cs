@@ -253,7 +253,7 @@ namespace Brilenex.MediaSources.YouTube.Logic
 
                     //add related playlist urls
                     var relatedPlaylists = nextJObj.SelectTokens(ShelfRendererJTokenPath)
-                        .Where(w => w.SelectTokens(PlaylistUrlJTokenPath).Any(t => t.Value<string>().IsMatchingIgnoreCase(@"videos?view=")))
+                        .Where(w => w.SelectTokens(PlaylistUrlJTokenPath).Any(t => t.Value<string>().IsMatchingIgnoreCase(@"videos\?view=")))
                         .SelectMany(w => w.SelectTokens(PlayAllUrlJTokenPath))
                         .Distinct();
 
