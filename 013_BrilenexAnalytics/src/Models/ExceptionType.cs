@@ -13,6 +13,12 @@ namespace Brilenex.Analytics.Models
         [Description("handled")]
         Handled,
         [Description("user")]
-        User
+        User,
+        [Description("app")]
+        App,
+        [Description("network")]
+        Network,
+        [Description("platform")]
+        Platform
     }
 }
