@@ -166,11 +166,11 @@ namespace Brilenex.Logic.Download
                 taskCompletionSource.SetResult(new OperationCanceledException().ToFailedTryResult());
                 return taskCompletionSource.Task;
             }
-            // Queueing the same task again replaces its waiting entry. The earlier entry's
-            // completion source is not completed here.
+            // Queueing the same task again replaces its waiting entry. The earlier entry completes
+            // with a cancellation failure.
             if (_waitQueue.ContainsKey(mediaTask))
             {
-                _waitQueue.Dequeue(mediaTask);
+                _waitQueue.Dequeue(mediaTask).TaskCompletionSource.SetResult(new OperationCanceledException().ToFailedTryResult());
             }
 
             var downloadWork = new DownloadWork(mediaTask, taskCompletionSource, cancellationToken);
@@ -257,8 +257,8 @@ namespace Brilenex.Logic.Download
 
                     if (workToStart != null)
                     {
-                        // Work whose token was cancelled while it waited is dropped without
-                        // starting.
+                        // Work whose token was cancelled while it waited completes as cancelled
+                        // without starting.
                         if (!workToStart.CancellationToken.IsCancellationRequested)
                         {
                             lock (Sync)
@@ -271,6 +271,10 @@ namespace Brilenex.Logic.Download
                             Task.Run(() => StartDownloadWork(workToStart));
                             // A random pause between starts staggers requests to the hosts.
                             await WaitHelper.WaitRandomAsync().ConfigureAwait(false);
+                        }
+                        else
+                        {
+                            workToStart.TaskCompletionSource.SetResult(new OperationCanceledException().ToFailedTryResult());
                         }
                     }
                 }
@@ -333,7 +337,7 @@ namespace Brilenex.Logic.Download
             {
                 ThrowIfCancellationRequested(cancellationToken);
 
-                mediaTask.Status = MediaTaskStatus.Pending;
+                mediaTask.Status = MediaTaskStatus.Prepare;
 
                 var videoHost = _hostUrlResolver.GetHostByUrl(mediaTask.Url);
                 if (videoHost == null)
@@ -372,13 +376,13 @@ namespace Brilenex.Logic.Download
 
                 ThrowIfCancellationRequested(cancellationToken);
 
-                mediaTask.Status = MediaTaskStatus.DoingDownload;
+                mediaTask.Status = MediaTaskStatus.Download;
 
                 var downloadTrack = _downloadTrackFactory.Create(mediaTask,
                     downloadMediaInfo, videoHost, cancellationToken);
 
                 EventHandler<ProgressChangedEventArgs> downloadProgressHandler = (sender, args) =>
-                    mediaTask.SetProgress(MediaTaskStatus.DoingDownload, args.ProgressPercentage);
+                    mediaTask.SetProgress(MediaTaskStatus.Download, args.ProgressPercentage);
 
                 downloadTrack.ProgressChanged += downloadProgressHandler;
 
@@ -397,7 +401,7 @@ namespace Brilenex.Logic.Download
                 {
                     ThrowIfCancellationRequested(cancellationToken);
 
-                    mediaTask.Status = MediaTaskStatus.DoingConvert;
+                    mediaTask.Status = MediaTaskStatus.Convert;
 
                     var convertTrack = new ConvertTrack(converterOutputFileName,
                         downloadTrackResult,
@@ -406,7 +410,7 @@ namespace Brilenex.Logic.Download
                         mediaTask.ConversionParameters.IsHd);
 
                     var progressHandler = new Progress<int>(progress =>
-                        mediaTask.SetProgress(MediaTaskStatus.DoingConvert, progress));
+                        mediaTask.SetProgress(MediaTaskStatus.Convert, progress));
 
                     await convertTrack.ConvertAsync(progressHandler, cancellationToken).ConfigureAwait(false);
 
@@ -533,11 +537,11 @@ namespace Brilenex.Logic.Download
 
                 var id3 = new ID3TagsInfo(
                     title: songName,
-                    artist: artist,
+                    performer: artist,
                     album: null,
                     albumArtist: artistName,
                     genre: null,
-                    trackNumber: 0,
+                    track: 0,
                     year: 0);
 
                 _id3TagsEditor.SetTags(mediaTask.FilePath, id3);
@@ -577,10 +581,7 @@ namespace Brilenex.Logic.Download
         /// </summary>
         public void Dispose()
         {
-            if (_downloadWorker.IsBusy)
-            {
-                _downloadWorker.CancelAsync();
-            }
+            _downloadWorker.CancelAsync();
 
             _downloadWorker.DoWork -= DoWork;
             _appSettingsProvider.AppSettingsSaved -= AppSettingsProvider_OnAppSettingsSaved;

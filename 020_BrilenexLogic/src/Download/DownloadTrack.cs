@@ -6,7 +6,6 @@ using Brilenex.Logic.Workflow.Models;
 using Brilenex.MediaSources;
 using Brilenex.MediaSources.HttpProvider;
 using Brilenex.MediaSources.Models;
-using Brilenex.Storage.Extensions;
 using System;
 using System.ComponentModel;
 using System.Threading;

@@ -14,7 +14,7 @@ namespace Brilenex.Logic.Parsers
     public bool TryParseArtistSong(string title, out string artist, out string songTitle)
     {
       // Remove remixes
-      string newTitle = Regex.Replace(title, @"ft.(.+?){1,}|(f|F)(ea|)t.(.+?){1,}|\|(.+?){1,}|lyrics(.+?){1,}|Lyrics(.+?){1,}|\((.+?)\)||\{(.+?)\}|\[(.+?)\]|\*(.+?)\*", "");
+      string newTitle = Regex.Replace(title, @"ft\.(.+?){1,}|(f|F)(ea|)t\.(.+?){1,}|\|(.+?){1,}|lyrics(.+?){1,}|Lyrics(.+?){1,}|\((.+?)\)|\{(.+?)\}|\[(.+?)\]|\*(.+?)\*", "");
 
       // Regex.Split with capture groups returns the captured artist and song, plus empty outer
       // pieces that are filtered below.
@@ -57,7 +57,7 @@ namespace Brilenex.Logic.Parsers
     /// </summary>
     private static string ParseSongTitle(string title)
     {
-      string newTitle = Regex.Replace(title, @"ft.(.+?){1,}|\((.+?)\)|\[(.+?)\]", "");
+      string newTitle = Regex.Replace(title, @"ft\.(.+?){1,}|\((.+?)\)|\[(.+?)\]", "");
       // These replacements are case-sensitive, so "Lyrics" or "Official Video" stay.
       newTitle = newTitle.Replace("lyrics", "").Replace("official video", "").Replace("\"", "");
       newTitle = Regex.Replace(newTitle, @"\s-$", "");

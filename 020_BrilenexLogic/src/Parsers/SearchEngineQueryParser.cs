@@ -17,19 +17,17 @@ namespace Brilenex.Logic.Parsers
     {
       try
       {
-        string unescapedUrl = url.UrlDecode();
-
-        Match googleMatch = Regex.Match(unescapedUrl, GoogleSearchQueryRegex);
+        Match googleMatch = Regex.Match(url, GoogleSearchQueryRegex);
         if (googleMatch.Success)
         {
-          // The URL is decoded before matching, so "+" for spaces is converted here by hand.
-          return googleMatch.Groups["query"].Value.Replace("+", " ");
+          // Only the query value is decoded, "+" for spaces first, so escaped "+" and "&" stay.
+          return googleMatch.Groups["query"].Value.Replace("+", " ").UrlDecode();
         }
 
-        Match bingMatch = Regex.Match(unescapedUrl, BingSearchQueryRegex);
+        Match bingMatch = Regex.Match(url, BingSearchQueryRegex);
         if (bingMatch.Success)
         {
-          return bingMatch.Groups["query"].Value.Replace("+", " ");
+          return bingMatch.Groups["query"].Value.Replace("+", " ").UrlDecode();
         }
       }
       catch

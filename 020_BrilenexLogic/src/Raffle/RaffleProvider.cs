@@ -16,7 +16,7 @@ namespace Brilenex.Logic.Raffle
 
     private const int TrayPopupShowPeriodInDays = 3;
 
-    private static readonly string RaffleBaseUrl = $"{ConfigurationTokens.BaseUrl}roulette?deviceGuid={{0}}";
+    private static readonly string RaffleBaseUrl = $"{Brilenex.Common.ConfigurationTokens.BaseUrl}roulette?deviceGuid={{0}}";
 
     private readonly IRegistryAppSettingsProvider _registryAppSettingsProvider;
 

@@ -110,14 +110,14 @@ namespace Brilenex.Logic.Shutdown
                 .Where(w => w is MediaTaskPlaylistDecorator && w.Children?.Count > 0)
                 .SelectMany(w => w.Children)
               )
-            .Where(w => w is MediaTaskSingleDecorator && ((MediaTaskSingleDecorator) w).Status != MediaTaskStatus.Finished &&
-                        ((MediaTaskSingleDecorator) w).Status != MediaTaskStatus.Stopped &&
+            .Where(w => w is MediaTaskSingleDecorator && ((MediaTaskSingleDecorator) w).Status != MediaTaskStatus.Done &&
+                        ((MediaTaskSingleDecorator) w).State != MediaTaskState.Pause &&
                         ((MediaTaskSingleDecorator) w).CanPause())
             .ToList();
 
         tasksToCancel.ForEach(w => w.Pause());
 
-        // Five polls of 200 ms give the paused tasks at most one second to reach Closed before
+        // Five polls of 200 ms give the paused tasks at most one second to reach Pause before
         // shutdown continues anyway.
         const int maxRetry = 5;
         if (tasksToCancel.Any())
@@ -125,7 +125,7 @@ namespace Brilenex.Logic.Shutdown
           for (int retry = maxRetry; retry > 0; retry--)
           {
             await Task.Delay(200).ConfigureAwait(false);
-            if (tasksToCancel.All(w => w.State == MediaTaskState.Closed))
+            if (tasksToCancel.All(w => w.State == MediaTaskState.Pause))
             {
               break;
             }

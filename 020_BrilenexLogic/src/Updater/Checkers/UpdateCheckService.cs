@@ -110,7 +110,7 @@ namespace Brilenex.Logic.Updater.Checkers
 
                 var currentVersion = _applicationInfoProvider.GetVersionInfo();
 
-                // Criticality ignores the user's update mode, so even Disabled gets critical
+                // Criticality ignores the user's update mode, so even DontUpdate gets critical
                 // updates.
                 IsCritical = _updateNeededChecker.CheckIsCritical(currentVersion, UpdateInfo);
 

@@ -38,15 +38,15 @@ namespace Brilenex.Logic.Updater.Checkers
                 return false;
             }
 
-            // Full takes any newer version, SecurityOnly only critical ones, Disabled none; an
-            // unknown value throws.
+            // AutoUpdate takes any newer version, OnlyCritical only critical ones, DontUpdate none;
+            // an unknown value throws.
             switch (updateMode)
             {
-                case UpdateModeEnum.Full:
+                case UpdateModeEnum.AutoUpdate:
                     return updateInfo.LastCriticalVersion > current || updateInfo.LatestVersion > current;
-                case UpdateModeEnum.SecurityOnly:
+                case UpdateModeEnum.OnlyCritical:
                     return updateInfo.LastCriticalVersion > current;
-                case UpdateModeEnum.Disabled:
+                case UpdateModeEnum.DontUpdate:
                     return false;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(updateMode), updateMode, null);
