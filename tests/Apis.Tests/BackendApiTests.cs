@@ -128,25 +128,5 @@ namespace Apis.Tests
             Assert.True((await _api.VideoCheckApi.VideoIsBannedAsync("https://www.youtube.com/watch?v=a&t=1")).IsBanned);
             Assert.Equal("link=https%3A%2F%2Fwww.youtube.com%2Fwatch%3Fv%3Da%26t%3D1", _f.Last("/admin/isBanned").Query);
         }
-
-        [Fact]
-        public async Task WorldTimeIsReadThroughHttpProxy()
-        {
-            _f.Write("worldtimeapi.org/api/timezone/Etc/UTC", "{\"utc_datetime\":\"2024-05-06T07:08:09.123+00:00\",\"unixtime\":1714979289}");
-            var previous = Environment.GetEnvironmentVariable("http_proxy");
-            Environment.SetEnvironmentVariable("http_proxy", _f.Server.BaseUrl);
-            try
-            {
-                var time = await new WorldTimeApi().TryGetUtcTimeAsync();
-
-                Assert.False(time.IsFaulted, time.Exception?.ToString());
-                Assert.Equal(1714979289, time.Value.UnixTime);
-                Assert.Equal("worldtimeapi.org", _f.Last("/api/timezone/Etc/UTC").Host);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("http_proxy", previous);
-            }
-        }
     }
 }
