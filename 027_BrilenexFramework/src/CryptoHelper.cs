@@ -73,7 +73,7 @@ namespace Brilenex.Framework
                 using (var encryptor = tripleDes.CreateEncryptor())
                 {
                     var bytes = Encoding.UTF8.GetBytes(content ?? string.Empty);
-                    return Convert.ToBase64String(encryptor.TransformFinalBlock(bytes, 0, bytes.Length));
+                    return System.Convert.ToBase64String(encryptor.TransformFinalBlock(bytes, 0, bytes.Length));
                 }
             }
         }
