@@ -4,6 +4,7 @@
 // requests (absolute URI, as Mono sends them under http_proxy) are served from the same folder, and so
 // are https requests sent through it as a proxy (https_proxy): it answers CONNECT and speaks TLS with the
 // certificate that make-cert.sh makes (STANDIN_CERT_DIR, else ~/.standin).
+// Mono's http_proxy also catches requests to 127.0.0.1: set no_proxy=127.0.0.1,localhost alongside it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
