@@ -219,13 +219,13 @@ namespace Brilenex.MediaSources.Instagram
                     return _cache.Get(url);
                 }
 
-                // The Head downloader is tried first and Legacy only if Head fails. If both fail,
-                // the Legacy error is the one thrown; the Head error is dropped. Failed results
+                // yt-dlp is tried first and youtube-dl only if yt-dlp fails. If both fail, the
+                // youtube-dl error is the one thrown; the yt-dlp error is dropped. Failed results
                 // are never cached, so a later call retries.
-                var ytdlInfoResult = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.Head, cancellationToken).ConfigureAwait(false);
+                var ytdlInfoResult = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YtdlpCommunity, cancellationToken).ConfigureAwait(false);
                 if (ytdlInfoResult.IsFaulted)
                 {
-                    ytdlInfoResult = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.Legacy, cancellationToken).ConfigureAwait(false);
+                    ytdlInfoResult = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.Ytdl, cancellationToken).ConfigureAwait(false);
                 }
 
                 if (ytdlInfoResult.IsFaulted)

@@ -197,10 +197,10 @@ namespace Brilenex.MediaSources.TikTok
             }
 
             // We split on '#'. Hashtag in TikTok - info for user, description - adding by author
-            var descriptionWithoutTag = trackInfo.Description.Split(new[] { '#' }, StringSplitOptions.RemoveEmptyEntries)[0].Trim();
+            var descriptionWithoutTag = trackInfo.Description.Split('#')[0].Trim();
 
-            // E.g. title "bob" and description "my cat #funny" give "bob my cat".
-            return $"{defaultTitle} {descriptionWithoutTag}";
+            // E.g. title "bob" and description "my cat #funny" give "bob my cat"; "#funny" alone gives "bob".
+            return descriptionWithoutTag.Length == 0 ? defaultTitle : $"{defaultTitle} {descriptionWithoutTag}";
         }
 
 
@@ -320,12 +320,12 @@ namespace Brilenex.MediaSources.TikTok
 
                 // Falls back to the second extractor flavour only when the first fails; the
                 // second's error is the one thrown.
-                var resultInfo = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YoutubeDl, cancellationToken)
+                var resultInfo = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.Ytdl, cancellationToken)
                     .ConfigureAwait(false);
 
                 if (resultInfo.IsFaulted)
                 {
-                    resultInfo = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YouTubeDlc, cancellationToken)
+                    resultInfo = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YtdlpCommunity, cancellationToken)
                         .ConfigureAwait(false);
                 }
                 

@@ -288,9 +288,9 @@ namespace Brilenex.MediaSources.Dailymotion
                 {
                     return _cache.Get(url);
                 }
-                // The YoutubeDl engine runs first; Ytdl is tried only if it fails. The fallback's
+                // yt-dlp runs first; youtube-dl is tried only if it fails. The fallback's
                 // error is the one thrown.
-                var result = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YoutubeDl, cancellationToken).ConfigureAwait(false);
+                var result = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YtdlpCommunity, cancellationToken).ConfigureAwait(false);
                 if (result.IsFaulted)
                 {
                     result = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.Ytdl, cancellationToken).ConfigureAwait(false);

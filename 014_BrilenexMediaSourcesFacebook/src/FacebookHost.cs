@@ -251,17 +251,17 @@ namespace Brilenex.MediaSources.Facebook
                     return _cache.Get(url);
                 }
 
-                var resultHttp = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.HTTP, cancellationToken).ConfigureAwait(false);
+                var resultHttp = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YtdlpCommunity, cancellationToken).ConfigureAwait(false);
                 if (resultHttp.IsFaulted)
                 {
-                    // The HTTP configuration is tried first; the YoutubeExplode configuration is
-                    // tried only when it faults, and its result replaces the first one.
-                    resultHttp = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YoutubeExplode, cancellationToken).ConfigureAwait(false);
+                    // yt-dlp is tried first; youtube-dl is tried only when it faults, and its
+                    // result replaces the first one.
+                    resultHttp = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.Ytdl, cancellationToken).ConfigureAwait(false);
                 }
 
                 if (resultHttp.IsFaulted)
                 {
-                    // Only the second failure is rethrown, so the HTTP configuration's exception
+                    // Only the second failure is rethrown, so the yt-dlp exception
                     // is lost when both fail.
                     throw resultHttp.Exception;
                 }

@@ -36,7 +36,7 @@ namespace Brilenex.Ytdl
 
                 if (!File.Exists(_ytdlFullPath))
                 {
-                    throw new YtdlNotFoundException(_ytdlFullPath);
+                    return new TryResult<IReadOnlyCollection<YtdlTrackInfo>>(new YtdlNotFoundException(_ytdlFullPath));
                 }
 
                 var consoleOutput = new List<string>();
@@ -106,6 +106,9 @@ namespace Brilenex.Ytdl
                             inProcess = false;
                         }
                     }
+
+                    // Lets the asynchronous readers deliver the last lines.
+                    process.WaitForExit();
 
                     if (process.ExitCode == 0 && consoleOutput!.Count > 0)
                     {

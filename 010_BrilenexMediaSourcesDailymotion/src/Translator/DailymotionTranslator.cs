@@ -84,7 +84,7 @@ namespace Brilenex.MediaSources.Dailymotion.Translator
         /// Returns nothing for blank input. Resolution comes from NAME, and a value too large for
         /// int drops that entry.
         /// </summary>
-        public static IEnumerable<DailymotionVideoDownloadInfo> M3UToDailymotionVideoDownloadInfos(string m3U)
+        public static IEnumerable<DailymotionVideoDownloadInfo> M3UToDailymotionVideoDownloadInfos(this string m3U)
         {
             if (m3U.IsNullOrWhiteSpace())
             {

@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Brilenex.Apis.Responses;
+using Brilenex.Framework.Versions;
+using Brilenex.OperatingSystem.Info;
+using Brilenex.OperatingSystem.IO;
+using Brilenex.Ytdl;
+using Brilenex.Ytdl.YtdlUpdater;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace Hosts.Tests
+{
+    public class YtdlTests
+    {
+        [Theory]
+        [InlineData("https://www.dailymotion.com/video/x7tgad0", true, null)]
+        [InlineData("https://www.dailymotion.com/video/x0other", true, "ERROR: Unsupported URL: https://www.dailymotion.com/video/x0other")]
+        [InlineData("https://www.dailymotion.com/video/x7tgad0", false, "Ytdl binaries is missing")]
+        public async Task YoutubeDlGivesTrackInfo(string url, bool installed, string error)
+        {
+            using (var site = installed ? new Site("youtube-dl.exe") : new Site())
+            {
+                site.Media("https://www.dailymotion.com/video/x7tgad0", "clip.mp4", "http-360");
+
+                var result = await site.Ytdl().Create(YtdlType.Ytdl).GetTrackInfoAsync(url);
+
+                if (error != null)
+                {
+                    Assert.Contains(error, result.Exception.ToString());
+                    return;
+                }
+                var track = result.Value.Single();
+                var format = track.Formats.Single();
+                Assert.Equal(("Clip one", "someone", 1.0), (track.Title, track.Uploader, Math.Round(track.Duration)));
+                Assert.Equal(("http-360", site.Url("clip.mp4"), 640, 360, "mp4"), (format.Id, format.Url, format.Width, format.Height, format.Ext));
+            }
+        }
+
+        [Fact]
+        public async Task UpdateServiceReplacesYoutubeDlWithANewerRelease()
+        {
+            using (var site = new Site("youtube-dl.exe"))
+            {
+                // The release asset: a file whose version resource (13.x) is newer than the installed stand-in's (none).
+                var asset = typeof(JsonConvert).Assembly.Location;
+                File.Copy(asset, Path.Combine(site.Www, "youtube-dl.exe"));
+                var gitHub = new FakeGitHub(new GitHubLatestReleaseResponse
+                {
+                    TagName = "13.0.4",
+                    Assets = new List<GitHubAssets>
+                    {
+                        new GitHubAssets { Name = "youtube-dl.exe", ContentType = "application/octet-stream", Size = new FileInfo(asset).Length, BrowserDownloadUrl = site.Url("youtube-dl.exe") }
+                    }
+                });
+                var binaries = new YtdlBinariesProvider(new YtdlConfigurationProvider());
+                var exe = binaries.GetFullPath(YtdlType.Ytdl);
+                var service = new YtdlUpdateService(TimeSpan.FromHours(1), new YtdlUpdateChecker(gitHub), new VersionInfoBuilder(), binaries,
+                    new FileProvider(), new FileVersionInfoProvider(), new WebClientProvider(), new YtdlConfigurationProvider());
+
+                await service.StartAutomaticCheckAsync();
+                for (var i = 0; i < 100 && !(File.Exists(exe) && !File.Exists(exe + ".tmp") && new FileInfo(exe).Length == new FileInfo(asset).Length); i++)
+                {
+                    await Task.Delay(100);
+                }
+
+                Assert.Equal(File.ReadAllBytes(asset), File.ReadAllBytes(exe));
+                Assert.False(File.Exists(exe + ".tmp"));
+                Assert.Contains("ytdl-org/youtube-dl", gitHub.Asked);
+            }
+        }
+    }
+}
