@@ -6,6 +6,8 @@ using Brilenex.Framework;
 using Brilenex.Framework.Extensions;
 using Brilenex.Logic.InApps.Checkers;
 using Brilenex.Logic.InApps.Models;
+using LicenseInfo = Brilenex.Logic.InApps.Models.LicenseInfo;
+using SubscriptionInfo = Brilenex.Logic.InApps.Models.SubscriptionInfo;
 
 namespace Brilenex.InApps.Paddle.LicenseChecker
 {
