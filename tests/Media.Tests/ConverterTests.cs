@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
-using Brilenex.Convert;
-using Brilenex.Convert.Events;
 using Brilenex.Convert.Models;
+using Brilenex.Logic.Download;
+using Brilenex.Logic.Download.Model;
+using Brilenex.MediaSources.Models;
 using Brilenex.MediaTypes.Enums;
 using Xunit;
 
@@ -54,6 +56,9 @@ namespace Media.Tests
         }
     }
 
+    /// <summary>
+    /// Conversion as the download job runs it: ConvertTrack over the Converter.
+    /// </summary>
     public class ConverterTests : IClassFixture<MediaFiles>
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
@@ -68,70 +73,53 @@ namespace Media.Tests
         [Theory]
         [InlineData(ConversionFormat.Mp3, false, "mp3")]
         [InlineData(ConversionFormat.Mp4, true, "h264,aac")]
-        public async Task StartAsync_ConvertsAndReportsProgress(ConversionFormat format, bool muxStreams, string expectedCodecs)
+        public async Task ConvertAsync_ConvertsAndReportsProgress(ConversionFormat format, bool muxStreams, string expectedCodecs)
         {
             var output = _files.Path($"out-{format}.{format}");
-            var converter = muxStreams
-                ? new Converter(_files.Path("video.mp4"), SourceMediaType.Mp4, _files.Path("audio.m4a"), SourceMediaType.Audio,
-                    output, format, false)
-                : new Converter(_files.Path("muxed.mp4"), SourceMediaType.Mp4, output, format, true);
-            var progress = new List<ConvertProgressChangedEventArgs>();
-            Exception error = null;
-            var completed = false;
-            converter.ProgressChanged += (sender, args) => progress.Add(args);
-            converter.Error += (sender, args) => error = args.Exception;
-            converter.Completed += (sender, args) => completed = true;
+            var progress = new RecordingProgress();
+            var convertTrack = muxStreams
+                ? Create(output, format, _files.Path("video.mp4"), _files.Path("audio.m4a"))
+                : Create(output, format, _files.Path("muxed.mp4"), null);
 
-            await RunAsync(converter.StartAsync());
+            await RunAsync(convertTrack.ConvertAsync(progress));
 
-            Assert.Null(error);
-            Assert.True(completed);
-            Assert.NotEmpty(progress);
-            Assert.All(progress, p =>
-            {
-                Assert.InRange(p.TotalDuration.TotalSeconds, 1.9, 2.1);
-                Assert.InRange(p.ProcessedDuration, TimeSpan.Zero, p.TotalDuration);
-            });
+            Assert.True(progress.Values.Count >= 2, "no progress before completion");
+            Assert.All(progress.Values, p => Assert.InRange(p, 0, 100));
+            Assert.Equal(100, progress.Values[progress.Values.Count - 1]);
             var codecs = MediaFiles.Run("ffprobe", $"-v error -show_entries stream=codec_name -of csv=p=0 \"{output}\"");
             Assert.Equal(expectedCodecs, string.Join(",", codecs.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)));
         }
 
         /// <summary>
-        /// ConvertTrack waits for Error (or Completed) and rethrows the exception Error carries.
+        /// The exception the Converter reports through Error is rethrown, and the output removed.
         /// </summary>
         [Fact]
-        public async Task StartAsync_MissingInput_ReportsError()
+        public async Task ConvertAsync_MissingInput_ThrowsTheConverterError()
         {
-            var converter = new Converter(_files.Path("missing.mp4"), SourceMediaType.Mp4, _files.Path("out-missing.Mp3"),
-                ConversionFormat.Mp3, false);
-            Exception error = null;
-            var completed = false;
-            converter.Error += (sender, args) => error = args.Exception;
-            converter.Completed += (sender, args) => completed = true;
+            var output = _files.Path("out-missing.Mp3");
+            File.WriteAllText(output, "left over");
+            var convertTrack = Create(output, ConversionFormat.Mp3, _files.Path("missing.mp4"), null);
 
-            await RunAsync(converter.StartAsync());
+            var error = await Assert.ThrowsAsync<InvalidOperationException>(() => RunAsync(convertTrack.ConvertAsync(new RecordingProgress())));
 
-            Assert.False(completed);
-            Assert.NotNull(error);
             Assert.Contains("missing.mp4", error.Message);
+            Assert.False(File.Exists(output));
         }
 
         /// <summary>
-        /// ConvertTrack's cancellation waits for Cancelled after Stop before it deletes the output.
+        /// Cancelling stops the Converter; ConvertTrack waits for Cancelled, removes the output and
+        /// rethrows.
         /// </summary>
         [Fact]
-        public async Task Stop_RaisesCancelled()
+        public async Task ConvertAsync_Cancelled_StopsAndRemovesOutput()
         {
-            var converter = new Converter(_files.Path("muxed.mp4"), SourceMediaType.Mp4, _files.Path("out-stopped.Webm"),
-                ConversionFormat.Webm, false);
-            var cancelled = new TaskCompletionSource<bool>();
-            converter.Cancelled += (sender, args) => cancelled.TrySetResult(true);
+            var output = _files.Path("out-cancelled.Webm");
+            var convertTrack = Create(output, ConversionFormat.Webm, _files.Path("muxed.mp4"), null);
 
-            var run = converter.StartAsync();
-            converter.Stop();
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(
+                () => RunAsync(convertTrack.ConvertAsync(new RecordingProgress(), new CancellationToken(true))));
 
-            await RunAsync(cancelled.Task);
-            await RunAsync(run);
+            Assert.False(File.Exists(output));
         }
 
         [Theory]
@@ -147,10 +135,36 @@ namespace Media.Tests
             Assert.Equal(expected, format.IsAudio());
         }
 
+        private static ConvertTrack Create(string output, ConversionFormat format, string videoPath, string audioPath)
+        {
+            var video = new DownloadMediaInfo("https://example.com/v", "https://example.com/v.mp4", SourceMediaType.Mp4, 128, 120);
+            var audio = audioPath == null
+                ? null
+                : new DownloadMediaInfo("https://example.com/v", "https://example.com/a.m4a", SourceMediaType.Audio, 128, 0);
+            return new ConvertTrack(output, new DownloadTrackResult(videoPath, audioPath, null),
+                new CombinedDownloadMediaInfo("https://example.com/v", video, audio), format, false);
+        }
+
         private static async Task RunAsync(Task task)
         {
             Assert.Same(task, await Task.WhenAny(task, Task.Delay(Timeout)));
             await task;
+        }
+    }
+
+    /// <summary>
+    /// Records reports as they come (Progress&lt;T&gt; would post them later).
+    /// </summary>
+    public sealed class RecordingProgress : IProgress<int>
+    {
+        public List<int> Values { get; } = new List<int>();
+
+        public void Report(int value)
+        {
+            lock (Values)
+            {
+                Values.Add(value);
+            }
         }
     }
 }
