@@ -83,9 +83,9 @@ namespace Brilenex.Growth.Hypotheses.Abstract.MostlyUsed
 
         private bool IsTestSettingsValid(GrowthTestData testData)
         {
-            // The interval must be non-empty and stay within 0..99, for example 0..49 passes and
-            // 50..50 fails.
-            if (testData.IntervalEnd <= testData.IntervalStart || testData.IntervalEnd > 99)
+            // Missing data (bad JSON) fails. The interval must be non-empty and stay within 0..99,
+            // for example 0..49 passes and 50..50 fails.
+            if (testData == null || testData.IntervalEnd <= testData.IntervalStart || testData.IntervalEnd > 99)
             {
                 return false;
             }
