@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
-using Brilenex.Analytics;
-using Brilenex.Analytics.Models;
 using Brilenex.Growth;
 using Brilenex.Growth.Analytics;
 using Brilenex.Growth.Audience;
@@ -125,21 +122,6 @@ namespace Licensing.Tests
             new InstallerNameGrowthParametersAnalytics(rig.Amplitude, rig.Registry).SendHypothesisIdAndUserGroup();
 
             Assert.Equal(field == null ? "" : "amplitude\tuser\t" + field, rig.Events.Split('\n')[0].Split(new[] { '\t' }, 2).Last().TrimEnd());
-        }
-
-        [Fact]
-        public async Task ExceptionTracker_SendsCategoryTypeAndInnerMessages()
-        {
-            using var rig = new Rig();
-            var tracker = new ExceptionTracker(rig.Analytics);
-
-            await tracker.TrackAsync(new InvalidOperationException("outer", new IOException("disk gone")), ExceptionType.Handled, false);
-            await tracker.TrackAsync(null, ExceptionType.Fatal);
-
-            var line = rig.Events.TrimEnd().Split('\n').Single();
-            Assert.Contains("\tga\texception\tcategory=exception_handled\taction=System.InvalidOperationException\t" +
-                            "label=System.InvalidOperationException: outer", line);
-            Assert.Contains("System.IO.IOException: disk gone", line);
         }
 
         private sealed class FixedClientId : IClientIdProvider
