@@ -134,6 +134,13 @@ namespace Licensing.Tests
 
         public void Dispose()
         {
+            // The lazily made service's first check saves the unpaid status; let it land before the folder goes.
+            if (_licensing.IsValueCreated)
+            {
+                System.Threading.SpinWait.SpinUntil(() => Directory.Exists(Path.Combine(Folder, "config")) &&
+                    Directory.GetFiles(Path.Combine(Folder, "config"), "settings.json", SearchOption.AllDirectories).Any(), 5000);
+            }
+
             Server.Dispose();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
