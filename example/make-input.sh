@@ -1,0 +1,37 @@
+#!/usr/bin/env bash
+# Makes the stand-in server's input folder for the example (example/Program.cs):
+#   media/          a 3-second clip made with ffmpeg (test picture and a tone), its audio, a cover
+#   www.youtube.com/watch            the watch page of every video id: its player response streams media/
+#   vimeo.com/76979871, vimeo/...    a Vimeo page and the player config it names
+#   api.downloader.example/...       the backend answers the chain asks for (the licence is refused by
+#                                    the server itself, whatever this folder holds)
+# Usage: make-input.sh <folder> <port>   (<port>: where the stand-in server will listen)
+set -euo pipefail
+[ $# -eq 2 ] || { echo "usage: $0 <folder> <port>" >&2; exit 2; }
+dir=$1
+base=http://127.0.0.1:$2
+mkdir -p "$dir"/{media,www.youtube.com,i3.ytimg.com/vi/exampleVid1,vimeo.com,vimeo/76979871,api.downloader.example/{admin,time}}
+
+ff() { ffmpeg -v error -y "$@"; }
+ff -f lavfi -i testsrc=size=320x240:rate=15 -f lavfi -i sine=frequency=440 -t 3 -shortest -pix_fmt yuv420p "$dir/media/clip.mp4"
+ff -i "$dir/media/clip.mp4" -vn -c:a copy "$dir/media/audio.m4a"
+ff -f lavfi -i color=c=orange:s=64x64 -frames:v 1 "$dir/media/cover.jpg"
+cp "$dir/media/cover.jpg" "$dir/i3.ytimg.com/vi/exampleVid1/mqdefault.jpg"
+
+# YouTube: itag 18 is a muxed 360p mp4, itag 140 an m4a audio stream (direct URLs, no cipher).
+cat > "$dir/www.youtube.com/watch" <<EOF
+<html><head><script>var ytInitialPlayerResponse = {"playabilityStatus":{"status":"OK"},"videoDetails":{"videoId":"exampleVid1","title":"Swift Fox - Night Drive","lengthSeconds":"3","author":"Swift Fox Official"},"streamingData":{"formats":[{"itag":18,"url":"$base/media/clip.mp4"}],"adaptiveFormats":[{"itag":140,"url":"$base/media/audio.m4a"}]}};</script></head></html>
+EOF
+
+# Vimeo: the page names the player config; the config holds the info and the progressive streams.
+cat > "$dir/vimeo.com/76979871" <<EOF
+<html><script>window.clip_page_config = {"clip":{"id":76979871},"player":{"config_url":"$base/vimeo/76979871/config.json"}};</script></html>
+EOF
+cat > "$dir/vimeo/76979871/config.json" <<EOF
+{"request":{"files":{"progressive":[{"url":"$base/media/clip.mp4","height":240}]},"lang":"en"},"video":{"title":"Blue Harbour - Morning Tide","duration":3,"owner":{"name":"Blue Harbour"},"thumbs":{"640":"$base/media/cover.jpg"}}}
+EOF
+
+# Backend: no video is banned; the time is this script's.
+echo '{"isBanned":false}' > "$dir/api.downloader.example/admin/isBanned"
+echo "{\"time\":\"$(date -u +%Y-%m-%dT%H:%M:%SZ)\"}" > "$dir/api.downloader.example/time/getUtc"
+echo "input folder $dir ready for a stand-in server at $base/"
