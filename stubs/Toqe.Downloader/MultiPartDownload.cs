@@ -266,14 +266,14 @@ namespace Toqe.Downloader.Business.Download
         }
 
         /// <summary>
-        /// Halves the largest range until there are as many ranges as parts (or ranges are tiny).
+        /// Halves the largest range until there are as many ranges as parts (or ranges of 1 byte).
         /// </summary>
         private List<DownloadRange> SplitIntoParts(List<DownloadRange> ranges)
         {
             while (ranges.Count > 0 && ranges.Count < _numberOfParts)
             {
                 var largest = ranges.OrderByDescending(r => r.Length).First();
-                if (largest.Length < 2 * _bufferSize)
+                if (largest.Length < 2)
                 {
                     break;
                 }
