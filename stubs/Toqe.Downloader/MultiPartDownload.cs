@@ -357,6 +357,8 @@ namespace Toqe.Downloader.Business.Download
             request.Method = "GET";
             request.Timeout = 30000;
             request.ReadWriteTimeout = 30000;
+            // The parts and the size check run side by side, over more than the default two connections.
+            request.ServicePoint.ConnectionLimit = Math.Max(request.ServicePoint.ConnectionLimit, _numberOfParts + 1);
             _prepareRequest?.Invoke(request);
 
             lock (_sync)
