@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using AnalyticsTrackers;
 using Brilenex.Apis;
@@ -118,7 +117,7 @@ namespace Example
             var quotaKnown = new TaskCompletionSource<bool>();
             parameters.FreeDownloadsLeftChanged += (sender, e) => quotaKnown.TrySetResult(true);
             var fileHelper = new DownloadFileHelper(directories, files, settings.AppSettings.Download);
-            var tagsEditor = TryCreateTagsEditor();
+            var tagsEditor = new ID3TagsEditor(new PreviewDownloader());
             var downloads = new DownloadProvider(settings, licensing, parameters, resolver,
                 new LoggingAnalyticsTracker(analyticsLog),
                 new DownloadTrackFactory(fileHelper, cookies, multiPartDownloads),
@@ -223,29 +222,6 @@ namespace Example
             }
 
             return await run.ConfigureAwait(false);
-        }
-
-        /// <summary>
-        /// The tag editor's interface names a WPF image type. Where WPF is missing (Mono) neither
-        /// loads; the download provider then leaves files untagged, as it does when tagging fails.
-        /// </summary>
-        private static IID3TagsEditor TryCreateTagsEditor()
-        {
-            try
-            {
-                return CreateTagsEditor();
-            }
-            catch (TypeLoadException)
-            {
-                Console.WriteLine("(no ID3 tags here: the tag editor needs WPF's PresentationCore)");
-                return null;
-            }
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static IID3TagsEditor CreateTagsEditor()
-        {
-            return new ID3TagsEditor(new PreviewDownloader());
         }
 
         private static IYtdlWrapperFactory Ytdl()

@@ -56,17 +56,14 @@ namespace Logic.Tests
             Parameters = new DownloadParameters(licence, Settings, new Today(), Factory, Registry, new LoggingAmplitudeTracker(Log));
             var directories = new DirectoryProvider();
             var files = new DownloadFileHelper(directories, new FileProvider(), Settings.AppSettings.Download);
-            // The video check is asked for YouTube links only. The tag editor needs WPF's PresentationCore.
+            // The video check is asked for YouTube links only.
             Provider = new DownloadProvider(Settings, licence, Parameters, Resolver, new LoggingAnalyticsTracker(Log),
-                new DownloadTrackFactory(files, null, Factory), files, HasWpf ? Editor() : null,
+                new DownloadTrackFactory(files, null, Factory), files, new ID3TagsEditor(new PreviewDownloader()),
                 directories, new ArtistParser(), null);
         }
 
-        public static bool HasWpf => Type.GetType("System.Windows.Media.Imaging.BitmapImage, PresentationCore, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") != null;
-
         public string Log => Path.Combine(Root, "analytics.log");
 
-        private static IID3TagsEditor Editor() => new ID3TagsEditor(new PreviewDownloader());
 
         public string Www(string name) => Path.Combine(Root, "www", name);
 
@@ -140,9 +137,7 @@ namespace Logic.Tests
                 Assert.Equal((MediaTaskStatus.Done, MediaTaskState.Ok, mp3, null), (stored.Status, stored.State, stored.FilePath, stored.ErrorMessage));
                 using (var file = TagLib.File.Create(mp3))
                 {
-                    // Tagged only where WPF is present (not under Mono): the tag editor's interface names a WPF type.
-                    if (Downloads.HasWpf)
-                        Assert.Equal(("Night Drive", "Swift Fox", 1), (file.Tag.Title, file.Tag.FirstPerformer, file.Tag.Pictures.Length));
+                    Assert.Equal(("Night Drive", "Swift Fox", 1), (file.Tag.Title, file.Tag.FirstPerformer, file.Tag.Pictures.Length));
                     Assert.Equal(TagLib.MediaTypes.Audio, file.Properties.MediaTypes);
                     Assert.InRange(file.Properties.Duration.TotalSeconds, 1.5, 2.5);
                 }

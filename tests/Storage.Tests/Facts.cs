@@ -16,17 +16,4 @@ namespace Storage.Tests
                 Skip = "SQLite.Interop is served for x86-64 only; this machine is " + RuntimeInformation.ProcessArchitecture;
         }
     }
-
-    /// <summary>
-    /// ID3TagsEditor returns a WPF BitmapImage, so the class loads only where WPF's
-    /// PresentationCore exists (.NET Framework on Windows), not under Mono.
-    /// </summary>
-    public sealed class WpfFactAttribute : FactAttribute
-    {
-        public WpfFactAttribute()
-        {
-            if (Type.GetType("System.Windows.Media.Imaging.BitmapImage, PresentationCore, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") == null)
-                Skip = "ID3TagsEditor needs WPF's PresentationCore, which this runtime lacks";
-        }
-    }
 }

@@ -38,7 +38,7 @@ namespace Storage.Tests
             return output;
         }
 
-        [WpfFact]
+        [Fact]
         public async Task WritesTagsAndCoverFromUrl()
         {
             var mp3 = Ffmpeg("-f lavfi -i sine=frequency=440:duration=1 -q:a 9", Guid.NewGuid().ToString("N") + ".mp3");
