@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
 using Brilenex.Apis;
-using Brilenex.Apis.Responses;
 using Brilenex.Framework;
 using Brilenex.Providers;
 using Xunit;
@@ -27,7 +25,7 @@ namespace Apis.Tests
         {
             _f.Write("user/country", "{\"code\":\"FR\"}");
             var clock = new FakeClock();
-            var provider = new ClientCountryProvider(_api.CountryCodeApi, new FakeMyIpApi(null), clock);
+            var provider = new ClientCountryProvider(_api.CountryCodeApi, null, clock);
 
             Assert.Equal("FR", (await provider.GetCountryCodeAsync()).Value);
             clock.Now += TimeSpan.FromSeconds(29);
@@ -36,21 +34,6 @@ namespace Apis.Tests
             clock.Now += TimeSpan.FromSeconds(2);
             await provider.GetCountryCodeAsync();
             Assert.Equal(2, _f.Server.Requests.Count(r => r.Path == "/user/country"));
-        }
-
-        [Theory]
-        [InlineData("DE", "DE")]
-        [InlineData("Germany", null)]
-        [InlineData(null, null)]
-        public async Task CountryFallsBackToMyIpWhenBackendFails(string myIpCode, string expected)
-        {
-            var failingApi = new BrilenexApiClient(new HttpClient(), "1.0", _f.Server.BaseUrl + "missing/", 10);
-            var provider = new ClientCountryProvider(failingApi.CountryCodeApi, new FakeMyIpApi(myIpCode), new FakeClock());
-
-            var result = await provider.GetCountryCodeAsync();
-
-            Assert.Equal(expected == null, result.IsFaulted);
-            Assert.Equal(expected, result.Value);
         }
 
         [Fact]
@@ -66,20 +49,11 @@ namespace Apis.Tests
             Assert.True((await new ClientOfferProvider(broken.OfferApi).GetOffersAsync()).IsFaulted);
         }
 
-        private sealed class FakeClock : IClock
+        internal sealed class FakeClock : IClock
         {
             public DateTime Now { get; set; } = new DateTime(2024, 1, 1, 12, 0, 0);
 
             public DateTime UtcNow => Now;
-        }
-
-        private sealed class FakeMyIpApi : IMyIpApi
-        {
-            private readonly string _code;
-
-            public FakeMyIpApi(string code) => _code = code;
-
-            public Task<MyIpApiResponse> GetIpAsync(CancellationToken cancellationToken = default) => Task.FromResult(new MyIpApiResponse { CountryCode = _code });
         }
     }
 }

@@ -1,6 +1,6 @@
-using System;
 using System.Threading.Tasks;
 using Brilenex.Apis;
+using TestSupport;
 using Xunit;
 
 namespace Apis.Tests
@@ -12,7 +12,7 @@ namespace Apis.Tests
 
     /// <summary>
     /// WorldTimeApi has a fixed plain-http URL: it is reached through Mono's http_proxy, which applies to
-    /// every HttpClient of the process (127.0.0.1 included unless no_proxy says otherwise), so it runs alone.
+    /// every HttpClient the process creates meanwhile, so it runs alone.
     /// </summary>
     [Collection("http_proxy")]
     public class WorldTimeApiTests : IClassFixture<ServerFixture>
@@ -25,22 +25,13 @@ namespace Apis.Tests
         public async Task WorldTimeIsReadThroughHttpProxy()
         {
             _f.Write("worldtimeapi.org/api/timezone/Etc/UTC", "{\"utc_datetime\":\"2024-05-06T07:08:09.123+00:00\",\"unixtime\":1714979289}");
-            var previous = Environment.GetEnvironmentVariable("http_proxy");
-            var previousNoProxy = Environment.GetEnvironmentVariable("no_proxy");
-            Environment.SetEnvironmentVariable("no_proxy", "127.0.0.1,localhost");
-            Environment.SetEnvironmentVariable("http_proxy", _f.Server.BaseUrl);
-            try
+            using (new HttpsProxy(_f.Server))
             {
                 var time = await new WorldTimeApi().TryGetUtcTimeAsync();
 
                 Assert.False(time.IsFaulted, time.Exception?.ToString());
                 Assert.Equal(1714979289, time.Value.UnixTime);
                 Assert.Equal("worldtimeapi.org", _f.Last("/api/timezone/Etc/UTC").Host);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("http_proxy", previous);
-                Environment.SetEnvironmentVariable("no_proxy", previousNoProxy);
             }
         }
     }

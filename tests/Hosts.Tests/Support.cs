@@ -6,8 +6,6 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Brilenex.Apis;
-using Brilenex.Apis.Responses;
 using Brilenex.MediaSources;
 using Brilenex.MediaSources.Dailymotion;
 using Brilenex.MediaSources.Dailymotion.Providers;
@@ -148,24 +146,5 @@ namespace Hosts.Tests
         public Task<IReadOnlyCollection<VimeoVideoDownloadInfo>> GetDownloadInfoAsync(string url) => _provider.GetDownloadInfoAsync(Local(url));
         public Task<VimeoMediaInfo> GetMediaInfoAsync(string id, string url) => _provider.GetMediaInfoAsync(id, Local(url));
         private string Local(string url) => url.Replace("https://vimeo.com/", _baseUrl) + ".html";
-    }
-
-    /// <summary>GitHub's latest-release answer, given by the test.</summary>
-    internal sealed class FakeGitHub : IGitHubApi
-    {
-        private readonly GitHubLatestReleaseResponse _release;
-
-        public FakeGitHub(GitHubLatestReleaseResponse release) => _release = release;
-
-        public List<string> Asked { get; } = new List<string>();
-
-        public Task<GitHubLatestReleaseResponse> GetLatestReleaseAsync(string owner, string repo, CancellationToken cancellationToken = default)
-        {
-            lock (Asked)
-            {
-                Asked.Add(owner + "/" + repo);
-            }
-            return Task.FromResult(_release);
-        }
     }
 }

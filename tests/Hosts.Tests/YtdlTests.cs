@@ -1,15 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Brilenex.Apis.Responses;
+using Brilenex.Apis;
 using Brilenex.Framework.Versions;
 using Brilenex.OperatingSystem.Info;
 using Brilenex.OperatingSystem.IO;
 using Brilenex.Ytdl;
 using Brilenex.Ytdl.YtdlUpdater;
 using Newtonsoft.Json;
+using TestSupport;
 using Xunit;
 
 namespace Hosts.Tests
@@ -48,28 +48,25 @@ namespace Hosts.Tests
                 // The release asset: a file whose version resource (13.x) is newer than the installed stand-in's (none).
                 var asset = typeof(JsonConvert).Assembly.Location;
                 File.Copy(asset, Path.Combine(site.Www, "youtube-dl.exe"));
-                var gitHub = new FakeGitHub(new GitHubLatestReleaseResponse
-                {
-                    TagName = "13.0.4",
-                    Assets = new List<GitHubAssets>
-                    {
-                        new GitHubAssets { Name = "youtube-dl.exe", ContentType = "application/octet-stream", Size = new FileInfo(asset).Length, BrowserDownloadUrl = site.Url("youtube-dl.exe") }
-                    }
-                });
+                site.Write("api.github.com/repos/ytdl-org/youtube-dl/releases/latest", "{\"tag_name\":\"13.0.4\",\"assets\":[{\"name\":\"youtube-dl.exe\"," +
+                    $"\"content_type\":\"application/octet-stream\",\"size\":{new FileInfo(asset).Length},\"browser_download_url\":\"{{base}}youtube-dl.exe\"}}]}}");
                 var binaries = new YtdlBinariesProvider(new YtdlConfigurationProvider());
                 var exe = binaries.GetFullPath(YtdlType.Ytdl);
-                var service = new YtdlUpdateService(TimeSpan.FromHours(1), new YtdlUpdateChecker(gitHub), new VersionInfoBuilder(), binaries,
+                var service = new YtdlUpdateService(TimeSpan.FromHours(1), new YtdlUpdateChecker(new GitHubApi()), new VersionInfoBuilder(), binaries,
                     new FileProvider(), new FileVersionInfoProvider(), new WebClientProvider(), new YtdlConfigurationProvider());
 
-                await service.StartAutomaticCheckAsync();
-                for (var i = 0; i < 100 && !(File.Exists(exe) && !File.Exists(exe + ".tmp") && new FileInfo(exe).Length == new FileInfo(asset).Length); i++)
+                using (new HttpsProxy(site.Server))
                 {
-                    await Task.Delay(100);
+                    await service.StartAutomaticCheckAsync();
+                    for (var i = 0; i < 100 && !(File.Exists(exe) && !File.Exists(exe + ".tmp") && new FileInfo(exe).Length == new FileInfo(asset).Length); i++)
+                    {
+                        await Task.Delay(100);
+                    }
                 }
 
                 Assert.Equal(File.ReadAllBytes(asset), File.ReadAllBytes(exe));
                 Assert.False(File.Exists(exe + ".tmp"));
-                Assert.Contains("ytdl-org/youtube-dl", gitHub.Asked);
+                Assert.Contains(site.Server.Requests, r => r.Host == "api.github.com" && r.Headers["Accept"] == "application/vnd.github.v3+json");
             }
         }
     }

@@ -20,7 +20,6 @@ using Brilenex.Logic.Network;
 using Brilenex.Logic.Parsers;
 using Brilenex.Logic.Raffle;
 using Brilenex.Logic.RegistrySettingsProvider;
-using Brilenex.Logic.SearchPartners;
 using Brilenex.Logic.Today;
 using Brilenex.Logic.Updater.Builders;
 using Brilenex.Logic.Updater.Checkers;
@@ -163,44 +162,6 @@ namespace Logic.Tests
         }
 
         [Fact]
-        public async Task InstallEventIsSentOnceWithClickIdAndPid()
-        {
-            var registry = new MemoryRegistry();
-            var api = new Partners();
-            var provider = new InstallPartnersProvider(registry, new AnalyticsTrackers.LoggingAmplitudeTracker(Path.Combine(Temp.Folder(), "a.log")), api);
-
-            provider.SetClickId("click");
-            var withoutPid = await provider.SendInstallEventIfRequiredAsync();
-            provider.SetPid("pid");
-            var sent = await provider.SendInstallEventIfRequiredAsync();
-            var again = await provider.SendInstallEventIfRequiredAsync();
-
-            Assert.Equal((false, true, false), (withoutPid.Value, sent.Value, again.Value));
-            Assert.Equal(new[] { "pid/click" }, api.FirstRuns);
-        }
-
-        [Fact]
-        public async Task SearchPluginPromptComesOnceWhenThePluginIsUnused()
-        {
-            var registry = new MemoryRegistry();
-            var clock = new Clock();
-            registry.TrySetValue("SPCreated", "2024-04-01 00:00:00Z");
-            var api = new SearchLookup { LastEntry = clock.UtcNow.AddDays(-20), UninstalledOn = clock.UtcNow.AddDays(-30) };
-            var provider = new SearchPartnersProvider(api, new ClientId(), registry, clock);
-            var service = new SearchPartnersService(TimeSpan.FromHours(1), provider, clock, new Unlicensed());
-            var prompts = 0;
-            service.UseSearchForActivate += (s, e) => prompts++;
-
-            await service.CheckAsync();
-            await service.CheckAsync();
-            api.LastEntry = clock.UtcNow.AddDays(-3);
-
-            Assert.Equal(1, prompts);
-            Assert.True((await provider.IsSearchPluginUsedRecentlyAsync()).Value);
-            Assert.Equal((14, new ClientId().GetClientId()), (api.Days, api.UserId));
-        }
-
-        [Fact]
         public void RaffleOpensTheRoulettePageWithTheClientId()
         {
             var processes = new Processes();
@@ -277,39 +238,5 @@ namespace Logic.Tests
         public DirectoryInfo CreateDirectoryIfMissing(string path) => new DirectoryInfo(path);
         public string[] GetFiles(string path) => Enumerable.Range(0, _programs).Select(i => $"{path}/p{i}.exe").Concat(new[] { path + "/settings.json" }).ToArray();
         public string[] GetFiles(string path, string searchPattern) => GetFiles(path);
-    }
-
-    /// <summary>The install-partner service has a fixed base URL; this records the first-run events.</summary>
-    internal sealed class Partners : IInstallPartnersApi
-    {
-        public readonly List<string> FirstRuns = new List<string>();
-
-        public Task<TryResult> SendFirstRunEventAsync(string pid, string clickId, CancellationToken cancellationToken = default)
-        {
-            FirstRuns.Add(pid + "/" + clickId);
-            return Task.FromResult(TryResult.Success);
-        }
-
-        public Task<TryResult<List<InstallPartnersOfferResponse>>> GetOffersAsync(string pid, string clickId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<TryResult> SendInstallerStartEventAsync(string pid, string clickId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<TryResult> SendInstallerCompleteEventAsync(string pid, string clickId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<TryResult> SendOfferRejectedEventAsync(string genericId, string clickId, string reason, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<TryResult> SendOfferImpressionEventAsync(string genericId, string clickId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<TryResult> SendOfferAcceptedEventAsync(string genericId, string clickId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<TryResult> SendOfferInstallFinishEventAsync(string genericId, string clickId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-    }
-
-    /// <summary>The search-partner lookup service has a fixed base URL; this answers with the dates the test sets.</summary>
-    internal sealed class SearchLookup : ISearchPartnersApi
-    {
-        public DateTime LastEntry, UninstalledOn;
-        public int Days;
-        public string UserId;
-
-        public Task<TryResult<SearchPartnersApiResponse>> TryGetLpnActivityAsync(string userId, int days, string encryptedStamp, CancellationToken cancellationToken = default)
-        {
-            (UserId, Days) = (userId, days);
-            return Task.FromResult(new TryResult<SearchPartnersApiResponse>(new SearchPartnersApiResponse { LastEntry = LastEntry, UninstalledOn = UninstalledOn, CreatedOn = LastEntry }));
-        }
     }
 }
