@@ -5,8 +5,11 @@
 set -euo pipefail
 dir=${1:-$HOME/.standin}
 mkdir -p "$dir"
-cd "$dir"
-[ -f stand-in.pfx ] && exit 0
+[ -f "$dir/stand-in.pfx" ] && exit 0
+# Made in a folder of its own and moved in, the pfx last, after its CA is trusted: a run beside
+# this one (parallel test projects) never sees half-made files.
+tmp=$(mktemp -d "$dir/new.XXXXXX")
+cd "$tmp"
 hosts="api.downloader.example store.downloader.example downloader.example service.example lookup.example
 install.partners api.github.com github.com api.myip.com worldtimeapi.org checkout.paddle.com v3.paddleapi.com
 data.fixer.io www.youtube.com youtube.com i.ytimg.com i3.ytimg.com vimeo.com player.vimeo.com api.dailymotion.com
@@ -21,3 +24,6 @@ openssl x509 -req -in server.csr -CA ca.crt -CAkey ca.key -CAcreateserial -out s
 openssl pkcs12 -export -out stand-in.pfx -inkey server.key -in server.crt -passout pass: \
   -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1
 cert-sync --user ca.crt >/dev/null
+mv ca.crt ca.key server.crt server.key "$dir"/
+mv stand-in.pfx "$dir"/
+cd "$dir" && rm -rf "$tmp"
