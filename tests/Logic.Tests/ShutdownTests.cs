@@ -10,7 +10,6 @@ using Brilenex.Framework;
 using Brilenex.Framework.Extensions;
 using Brilenex.Logic.Dispatcher;
 using Brilenex.Logic.Download;
-using Brilenex.Logic.Download.Model;
 using Brilenex.Logic.Shutdown;
 using Brilenex.Logic.Workflow;
 using Brilenex.Logic.Workflow.Models;
@@ -60,9 +59,6 @@ namespace Logic.Tests
     internal sealed class Queue : IDownloadProvider, ISourceMediaInfoProvider
     {
         public int Stops;
-        public event EventHandler<DownloadQueueChangedEventArgs> DownloadQueueChanged { add { } remove { } }
-        public int GetTotalDownloadsCount() => 0;
-        public void RemoveTask(MediaTaskDecoratorBase mediaTask) { }
         public void StopProvider() => Interlocked.Increment(ref Stops);
 
         public Task<TryResult<bool>> DownloadMediaTaskAsync(MediaTaskDecoratorBase mediaTask, CancellationToken cancellationToken = default) =>

@@ -1,8 +1,6 @@
-using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Brilenex.Framework;
-using Brilenex.Logic.Download.Model;
 using Brilenex.Logic.Workflow.Models;
 
 namespace Brilenex.Logic.Download
@@ -13,16 +11,7 @@ namespace Brilenex.Logic.Download
 	/// </summary>
 	public interface IDownloadProvider
 	{
-		event EventHandler<DownloadQueueChangedEventArgs> DownloadQueueChanged;
-
-		int GetTotalDownloadsCount();
-
 		Task<TryResult<bool>> DownloadMediaTaskAsync(MediaTaskDecoratorBase mediaTask, CancellationToken cancellationToken = default);
-
-		/// <summary>
-		/// Removes waiting work only; a running download goes on.
-		/// </summary>
-		void RemoveTask(MediaTaskDecoratorBase mediaTask);
 
 		void StopProvider();
 	}
