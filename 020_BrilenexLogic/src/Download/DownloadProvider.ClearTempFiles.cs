@@ -1,6 +1,5 @@
 using Brilenex.Framework;
 using Brilenex.Logic.Download.Model;
-using System.IO;
 
 namespace Brilenex.Logic.Download
 {
@@ -15,10 +14,8 @@ namespace Brilenex.Logic.Download
             downloadTrackResult?.VideoStreamTempPath?.RemoveFileSafe();
             downloadTrackResult?.AudioStreamTempPath?.RemoveFileSafe();
 
-            if (!targetDirectory.IsNullOrWhiteSpace() && !converterOutputFileName.IsNullOrWhiteSpace())
-            {
-                Path.Combine(targetDirectory, Path.GetFileName(converterOutputFileName)).RemoveFileSafe();
-            }
+            // The output name is already the full path in the target directory.
+            converterOutputFileName.RemoveFileSafe();
         }
     }
 }
