@@ -9,41 +9,22 @@ namespace Brilenex.Framework.Exceptions
     public static class ExceptionExtensions
     {
         /// <summary>
-        /// The messages of the exception and all its inner exceptions, one "Type: message" line each, outermost first,
+        /// The messages of the exception and its inner exceptions, one "Type: message" line each, outermost first,
         /// with each stack trace after its line when <paramref name="includeStackTrace"/> is true.
-        /// Aggregate exceptions list all their inner exceptions.
         /// </summary>
         public static string ExpandInnerExceptions(this Exception exception, bool includeStackTrace)
         {
             var builder = new StringBuilder();
-            Append(builder, exception, includeStackTrace, 0);
-            return builder.ToString().TrimEnd();
-        }
-
-        private static void Append(StringBuilder builder, Exception exception, bool includeStackTrace, int depth)
-        {
-            if (exception == null)
+            for (var current = exception; current != null; current = current.InnerException)
             {
-                return;
-            }
-
-            builder.Append(' ', depth * 2).Append(exception.GetType().FullName).Append(": ").AppendLine(exception.Message);
-            if (includeStackTrace && exception.StackTrace != null)
-            {
-                builder.AppendLine(exception.StackTrace);
-            }
-
-            if (exception is AggregateException aggregate)
-            {
-                foreach (var inner in aggregate.InnerExceptions)
+                builder.Append(current.GetType().FullName).Append(": ").AppendLine(current.Message);
+                if (includeStackTrace && current.StackTrace != null)
                 {
-                    Append(builder, inner, includeStackTrace, depth + 1);
+                    builder.AppendLine(current.StackTrace);
                 }
             }
-            else
-            {
-                Append(builder, exception.InnerException, includeStackTrace, depth + 1);
-            }
+
+            return builder.ToString().TrimEnd();
         }
     }
 }
