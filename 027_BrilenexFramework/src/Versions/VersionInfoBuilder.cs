@@ -12,10 +12,10 @@ namespace Brilenex.Framework.Versions
         public VersionInfo Build(string version)
         {
             var numbers = new int[4];
-            var parts = (version ?? string.Empty).Trim().TrimStart('v', 'V').Split('.');
+            var parts = (version ?? string.Empty).Split('.');
             for (var i = 0; i < parts.Length && i < numbers.Length; i++)
             {
-                var part = parts[i].Trim();
+                var part = parts[i];
                 var length = 0;
                 while (length < part.Length && char.IsDigit(part[length]))
                 {
