@@ -20,10 +20,6 @@ namespace Brilenex.MediaSources
 
         string GetIdFromUrl(string url);
 
-        string GetUrlById(string id);
-
-        string GetPlaylistUrlById(string id);
-
         Task<SourceMediaInfo> GetSourceMediaInfoAsync(string url, CancellationToken cancellationToken = default);
 
         /// <summary>
