@@ -2,18 +2,16 @@ namespace Brilenex.MediaSources.Models
 {
     /// <summary>
     /// The streams to download for one video: a video stream (which may carry the audio too) and
-    /// a separate audio stream when the video has none. Either may be null.
+    /// a separate audio stream when the video has none. Either may be null. The page URL is taken
+    /// as the hosts pass it; nothing reads it.
     /// </summary>
     public class CombinedDownloadMediaInfo
     {
         public CombinedDownloadMediaInfo(string url, DownloadMediaInfo videoStream, DownloadMediaInfo audioStream = null)
         {
-            Url = url;
             VideoStream = videoStream;
             AudioStream = audioStream;
         }
-
-        public string Url { get; }
 
         public DownloadMediaInfo VideoStream { get; }
 

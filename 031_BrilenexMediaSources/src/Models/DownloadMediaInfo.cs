@@ -6,25 +6,19 @@ namespace Brilenex.MediaSources.Models
 {
     /// <summary>
     /// One stream to download: its direct link, its kind, and the headers the site expects.
+    /// The page URL and the HD flag are taken as the hosts pass them; nothing reads them.
     /// </summary>
     public class DownloadMediaInfo
     {
         public DownloadMediaInfo(string sourceUrl, string downloadUrl, SourceMediaType downloadType, int bitrate,
             int frameSize, bool isHd = false, IReadOnlyDictionary<HttpRequestHeader, string> downloadHttpHeaders = null)
         {
-            SourceUrl = sourceUrl;
             DownloadUrl = downloadUrl;
             SourceMediaType = downloadType;
             Bitrate = bitrate;
             FrameSize = frameSize;
-            IsHd = isHd;
             DownloadHttpHeaders = downloadHttpHeaders;
         }
-
-        /// <summary>
-        /// The page URL the stream was found for.
-        /// </summary>
-        public string SourceUrl { get; }
 
         public string DownloadUrl { get; }
 
@@ -39,8 +33,6 @@ namespace Brilenex.MediaSources.Models
         /// Frame height (width for some hosts) in pixels.
         /// </summary>
         public int FrameSize { get; }
-
-        public bool IsHd { get; }
 
         /// <summary>
         /// Null when the download needs no extra headers.

@@ -3,7 +3,8 @@ using System;
 namespace Brilenex.MediaSources.Models
 {
     /// <summary>
-    /// What a host tells about one video before it is downloaded.
+    /// What a host tells about one video before it is downloaded. The clear URL is taken as the
+    /// hosts pass it; nothing reads it.
     /// </summary>
     public class SourceMediaInfo
     {
@@ -13,7 +14,6 @@ namespace Brilenex.MediaSources.Models
             Duration = duration;
             AuthorName = authorName;
             ThumbnailUrl = thumbnailUrl;
-            ClearUrl = clearUrl;
         }
 
         public string Title { get; }
@@ -23,10 +23,5 @@ namespace Brilenex.MediaSources.Models
         public string AuthorName { get; }
 
         public string ThumbnailUrl { get; }
-
-        /// <summary>
-        /// The video's URL without extra parameters.
-        /// </summary>
-        public string ClearUrl { get; }
     }
 }
