@@ -19,15 +19,13 @@ namespace Tiny.RestClient
 
         public TinyRestClient(HttpClient httpClient, string serverAddress)
         {
-            _httpClient = httpClient ?? throw new ArgumentNullException(nameof(httpClient));
+            _httpClient = httpClient;
             _serverAddress = serverAddress.EndsWith("/") ? serverAddress : serverAddress + "/";
         }
 
         public RestClientSettings Settings { get; } = new RestClientSettings();
 
-        public Request GetRequest() => new Request(this, HttpMethod.Get, null);
-
-        public Request GetRequest(string route) => new Request(this, HttpMethod.Get, route);
+        public Request GetRequest(string route = null) => new Request(this, HttpMethod.Get, route);
 
         public Request PostRequest(string route) => new Request(this, HttpMethod.Post, route);
 
@@ -101,10 +99,6 @@ namespace Tiny.RestClient
 
     public interface IExecutableRequest
     {
-        Task<T> ExecuteAsync<T>(CancellationToken cancellationToken = default(CancellationToken));
-
-        Task<string> ExecuteAsStringAsync(CancellationToken cancellationToken = default(CancellationToken));
-
         Task<HttpResponseMessage> ExecuteAsHttpResponseMessageAsync(CancellationToken cancellationToken = default(CancellationToken));
     }
 
@@ -136,8 +130,6 @@ namespace Tiny.RestClient
             _queryParameters.Add(new KeyValuePair<string, string>(name, value));
             return this;
         }
-
-        public Request AddQueryParameter(string name, int value) => AddQueryParameter(name, value.ToString(CultureInfo.InvariantCulture));
 
         public Request AddQueryParameter(string name, double value) => AddQueryParameter(name, value.ToString(CultureInfo.InvariantCulture));
 
