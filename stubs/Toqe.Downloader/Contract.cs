@@ -15,7 +15,7 @@ namespace Toqe.Downloader.Business.Contract
             Length = length;
         }
 
-        public long Start { get; set; }
+        public long Start { get; }
 
         public long Length { get; set; }
 
@@ -25,24 +25,13 @@ namespace Toqe.Downloader.Business.Contract
 
 namespace Toqe.Downloader.Business.Contract.Events
 {
-    public class DownloadEventArgs : EventArgs
-    {
-        public DownloadEventArgs(object download)
-        {
-            Download = download;
-        }
-
-        public object Download { get; }
-    }
-
     /// <summary>
     /// One block of data: Count bytes of Data belong at Offset of the remote file. Data is reused
     /// after the handlers return.
     /// </summary>
-    public class DownloadDataReceivedEventArgs : DownloadEventArgs
+    public class DownloadDataReceivedEventArgs : EventArgs
     {
-        public DownloadDataReceivedEventArgs(object download, byte[] data, long offset, int count)
-            : base(download)
+        public DownloadDataReceivedEventArgs(byte[] data, long offset, int count)
         {
             Data = data;
             Offset = offset;
@@ -60,27 +49,22 @@ namespace Toqe.Downloader.Business.Contract.Events
     /// FileSize is -1 when the server did not tell it. AlreadyDownloadedSize is what is kept of
     /// the ranges handed in (0 when the server cannot resume and the download starts over).
     /// </summary>
-    public class DownloadStartedEventArgs : DownloadEventArgs
+    public class DownloadStartedEventArgs : EventArgs
     {
-        public DownloadStartedEventArgs(object download, long fileSize, long alreadyDownloadedSize, bool supportsResume)
-            : base(download)
+        public DownloadStartedEventArgs(long fileSize, long alreadyDownloadedSize)
         {
             FileSize = fileSize;
             AlreadyDownloadedSize = alreadyDownloadedSize;
-            SupportsResume = supportsResume;
         }
 
         public long FileSize { get; }
 
         public long AlreadyDownloadedSize { get; }
-
-        public bool SupportsResume { get; }
     }
 
-    public class DownloadCancelledEventArgs : DownloadEventArgs
+    public class DownloadCancelledEventArgs : EventArgs
     {
-        public DownloadCancelledEventArgs(object download, Exception exception)
-            : base(download)
+        public DownloadCancelledEventArgs(Exception exception)
         {
             Exception = exception;
         }
@@ -94,9 +78,9 @@ namespace Toqe.Downloader.Business.Contract.Events
 
         public delegate void DownloadStartedHandler(DownloadStartedEventArgs args);
 
-        public delegate void DownloadCompletedHandler(DownloadEventArgs args);
+        public delegate void DownloadCompletedHandler(EventArgs args);
 
-        public delegate void DownloadStoppedHandler(DownloadEventArgs args);
+        public delegate void DownloadStoppedHandler(EventArgs args);
 
         public delegate void DownloadCancelledHandler(DownloadCancelledEventArgs args);
     }

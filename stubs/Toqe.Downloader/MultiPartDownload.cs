@@ -45,7 +45,7 @@ namespace Toqe.Downloader.Business.Download
         {
             _url = url;
             _bufferSize = bufferSize;
-            _numberOfParts = Math.Max(1, numberOfParts);
+            _numberOfParts = numberOfParts;
             _prepareRequest = prepareRequest;
             _throwOnResumeNotSupported = throwOnResumeNotSupported;
             _downloadedRanges = (alreadyDownloadedRanges ?? new List<DownloadRange>())
@@ -68,11 +68,6 @@ namespace Toqe.Downloader.Business.Download
         public long MaxBytesPerSecond { get; set; }
 
         /// <summary>
-        /// -1 until the server told it.
-        /// </summary>
-        public long Size { get; private set; } = -1;
-
-        /// <summary>
         /// A copy of the ranges received so far, merged and sorted.
         /// </summary>
         public List<DownloadRange> AlreadyDownloadedRanges
@@ -90,12 +85,6 @@ namespace Toqe.Downloader.Business.Download
         {
             lock (_sync)
             {
-                if (_mainThread != null && _mainThread.IsAlive)
-                {
-                    return;
-                }
-
-                _stopRequested = false;
                 _mainThread = new Thread(Run) { IsBackground = true, Name = "MultiPartDownload" };
                 _mainThread.Start();
             }
@@ -119,15 +108,6 @@ namespace Toqe.Downloader.Business.Download
             {
                 mainThread.Join();
             }
-        }
-
-        public void DetachAllHandlers()
-        {
-            DataReceived = null;
-            DownloadStarted = null;
-            DownloadCompleted = null;
-            DownloadStopped = null;
-            DownloadCancelled = null;
         }
 
         public void Dispose()
@@ -154,9 +134,8 @@ namespace Toqe.Downloader.Business.Download
                     }
                 }
 
-                Size = size;
                 var alreadyDownloaded = AlreadyDownloadedRanges.Sum(r => r.Length);
-                DownloadStarted?.Invoke(new DownloadStartedEventArgs(this, size, alreadyDownloaded, supportsRanges));
+                DownloadStarted?.Invoke(new DownloadStartedEventArgs(size, alreadyDownloaded));
 
                 var parts = supportsRanges
                     ? SplitIntoParts(GetMissingRanges(size))
@@ -184,30 +163,30 @@ namespace Toqe.Downloader.Business.Download
 
                 if (_stopRequested)
                 {
-                    DownloadStopped?.Invoke(new DownloadEventArgs(this));
+                    DownloadStopped?.Invoke(EventArgs.Empty);
                 }
                 else if (partException != null)
                 {
-                    DownloadCancelled?.Invoke(new DownloadCancelledEventArgs(this, partException));
+                    DownloadCancelled?.Invoke(new DownloadCancelledEventArgs(partException));
                 }
                 else if (size >= 0 && AlreadyDownloadedRanges.Sum(r => r.Length) != size)
                 {
-                    DownloadCancelled?.Invoke(new DownloadCancelledEventArgs(this, new IOException("The download ended before all bytes arrived: " + _url)));
+                    DownloadCancelled?.Invoke(new DownloadCancelledEventArgs(new IOException("The download ended before all bytes arrived: " + _url)));
                 }
                 else
                 {
-                    DownloadCompleted?.Invoke(new DownloadEventArgs(this));
+                    DownloadCompleted?.Invoke(EventArgs.Empty);
                 }
             }
             catch (Exception ex)
             {
                 if (_stopRequested)
                 {
-                    DownloadStopped?.Invoke(new DownloadEventArgs(this));
+                    DownloadStopped?.Invoke(EventArgs.Empty);
                 }
                 else
                 {
-                    DownloadCancelled?.Invoke(new DownloadCancelledEventArgs(this, ex));
+                    DownloadCancelled?.Invoke(new DownloadCancelledEventArgs(ex));
                 }
             }
         }
@@ -327,7 +306,7 @@ namespace Toqe.Downloader.Business.Download
                                 break;
                             }
 
-                            DataReceived?.Invoke(new DownloadDataReceivedEventArgs(this, buffer, offset, read));
+                            DataReceived?.Invoke(new DownloadDataReceivedEventArgs(buffer, offset, read));
                             AddDownloadedRange(offset, read);
                         }
 
