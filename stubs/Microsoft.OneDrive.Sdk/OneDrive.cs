@@ -208,22 +208,14 @@ namespace Microsoft.OneDrive.Sdk
                 throw new ServiceException(HttpStatusCode.NotFound, $"Item not found: {_path}");
             }
 
-            return Task.FromResult(new Item { Name = Path.GetFileName(local), Folder = Directory.Exists(local) ? new Folder() : null });
+            return Task.FromResult(new Item { Name = Path.GetFileName(local) });
         }
 
         public Task<Item> CreateAsync(Item item, CancellationToken cancellationToken)
         {
             var local = _client.LocalPath(_path);
-            if (item.Folder != null)
-            {
-                Directory.CreateDirectory(local);
-            }
-            else
-            {
-                File.WriteAllBytes(local, new byte[0]);
-            }
-
-            return Task.FromResult(new Item { Name = Path.GetFileName(local), Folder = item.Folder });
+            Directory.CreateDirectory(local);
+            return Task.FromResult(new Item { Name = Path.GetFileName(local) });
         }
     }
 
@@ -271,7 +263,7 @@ namespace Microsoft.OneDrive.Sdk.Helpers
     /// </summary>
     public class ChunkedUploadProvider
     {
-        public const int ChunkSize = 5 * 1024 * 1024;
+        private const int ChunkSize = 5 * 1024 * 1024;
 
         private readonly UploadSession _session;
         private readonly Stream _uploadStream;
