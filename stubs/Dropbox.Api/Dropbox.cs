@@ -63,11 +63,6 @@ namespace Dropbox.Api
     {
         public DropboxClient(string oauth2AccessToken)
         {
-            if (string.IsNullOrEmpty(oauth2AccessToken))
-            {
-                throw new ArgumentNullException(nameof(oauth2AccessToken));
-            }
-
             var root = Environment.GetEnvironmentVariable("DROPBOX_STANDIN_FOLDER");
             Files = new FilesUserRoutes(string.IsNullOrEmpty(root) ? Path.Combine(Path.GetTempPath(), "dropbox-standin") : root);
         }
