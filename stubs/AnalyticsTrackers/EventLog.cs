@@ -1,7 +1,6 @@
 // Stand-in for the analytics servers: appends each tracked event, with its properties, as one
 // line to a log file instead of sending it.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -53,23 +52,11 @@ namespace AnalyticsTrackers
         }
 
         /// <summary>
-        /// A dictionary gives its entries, any other object its public properties.
+        /// The object's public properties.
         /// </summary>
         public static IEnumerable<KeyValuePair<string, object>> PropertiesOf(object properties)
         {
-            if (properties == null)
-            {
-                return Enumerable.Empty<KeyValuePair<string, object>>();
-            }
-
-            if (properties is IDictionary dictionary)
-            {
-                return dictionary.Keys.Cast<object>()
-                    .Select(k => new KeyValuePair<string, object>(Convert.ToString(k), dictionary[k]));
-            }
-
             return properties.GetType().GetProperties()
-                .Where(p => p.GetIndexParameters().Length == 0)
                 .Select(p => new KeyValuePair<string, object>(p.Name, p.GetValue(properties)));
         }
 

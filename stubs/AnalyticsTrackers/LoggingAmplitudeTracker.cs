@@ -21,7 +21,7 @@ namespace AnalyticsTrackers
 
         public void AddOrUpdateUserFields(IDictionary<string, object> fields)
         {
-            _log.Append("user", fields ?? new Dictionary<string, object>());
+            _log.Append("user", fields);
         }
 
         public void TrackEvent(string category, object properties)

@@ -59,8 +59,7 @@ namespace AnalyticsTrackers
 
         private TryResult SendGa4(string eventName, IDictionary<string, string> eventParameters)
         {
-            return _log.Append(eventName, (eventParameters ?? new Dictionary<string, string>())
-                .Select(p => new KeyValuePair<string, object>(p.Key, p.Value)));
+            return _log.Append(eventName, eventParameters.Select(p => new KeyValuePair<string, object>(p.Key, p.Value)));
         }
     }
 }
