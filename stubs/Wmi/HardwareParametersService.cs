@@ -4,7 +4,6 @@
 // property, or one that cannot be read, is empty text.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Brilenex.OperatingSystem.Registry;
@@ -26,7 +25,7 @@ namespace StandIn.Wmi
             ["Win32_BIOS.Manufacturer"] = () => ReadDmi("bios_vendor"),
             ["Win32_BIOS.SMBIOSBIOSVersion"] = () => ReadDmi("bios_version"),
             ["Win32_BIOS.SerialNumber"] = () => ReadDmi("product_serial"),
-            ["Win32_BIOS.ReleaseDate"] = () => ToCimDate(ReadDmi("bios_date")),
+            ["Win32_BIOS.ReleaseDate"] = () => ReadDmi("bios_date"),
             ["Win32_BaseBoard.Manufacturer"] = () => ReadDmi("board_vendor"),
             ["Win32_BaseBoard.Product"] = () => ReadDmi("board_name"),
             ["Win32_BaseBoard.SerialNumber"] = () => ReadDmi("board_serial"),
@@ -53,16 +52,6 @@ namespace StandIn.Wmi
             {
                 return string.Empty;
             }
-        }
-
-        /// <summary>
-        /// WMI gives dates as CIM datetime text; DMI gives "MM/DD/YYYY".
-        /// </summary>
-        private static string ToCimDate(string dmiDate)
-        {
-            return DateTime.TryParseExact(dmiDate, "MM/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)
-                ? date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "000000.000000+000"
-                : dmiDate;
         }
 
         /// <summary>
