@@ -292,26 +292,13 @@ namespace StandIn
             {
                 return false;
             }
-            long a, b;
-            if (bounds[0].Trim().Length == 0)
+            if (!long.TryParse(bounds[0], out from))
             {
-                if (!long.TryParse(bounds[1], out b) || b <= 0)
-                {
-                    return false;
-                }
-                from = Math.Max(0, length - b);
+                return false;
             }
-            else
+            if (long.TryParse(bounds[1], out var last))
             {
-                if (!long.TryParse(bounds[0], out a))
-                {
-                    return false;
-                }
-                from = a;
-                if (bounds[1].Trim().Length > 0 && long.TryParse(bounds[1], out b))
-                {
-                    to = Math.Min(b, length - 1);
-                }
+                to = Math.Min(last, length - 1);
             }
             return from <= to && from < length;
         }
