@@ -34,8 +34,9 @@ namespace Brilenex.Framework
         }
 
         /// <summary>
-        /// XORs the low four bits of each character with the salt (a default salt when null), so printable
-        /// ASCII stays printable. Applying it twice with the same salt gives the original text back.
+        /// XORs the low four bits of each character with the salt (a default salt when null), so each character
+        /// stays in its block of sixteen (digits stay among '0'..'?'). Applying it twice with the same salt gives
+        /// the original text back.
         /// </summary>
         public static string XorWithSalt(this string value, string salt = null)
         {
