@@ -201,6 +201,27 @@ namespace Logic.Tests
             }
         }
 
+        [SQLiteFact]
+        public async Task PausingAWaitingTaskTakesItOffTheQueueAndStoresPause()
+        {
+            using (var downloads = new Downloads())
+            {
+                var (task, repository) = await AddTask(downloads, "https://vimeo.com/76979871");
+                downloads.Parameters.Downloaded();
+                downloads.Parameters.Downloaded();
+                downloads.Parameters.Downloaded();
+                var run = task.DownloadAsync();
+                await Task.Delay(1000);
+
+                task.Pause();
+
+                Assert.Same(run, await Task.WhenAny(run, Task.Delay(3000)));
+                Assert.IsType<OperationCanceledException>((await run).Exception);
+                Assert.Equal(MediaTaskState.Pause, (await repository.GetById(task.Id)).State);
+                Assert.Equal((0, 0), (downloads.Resolver.Calls, downloads.Provider.GetTotalDownloadsCount()));
+            }
+        }
+
         [Fact]
         public async Task DisposedProviderStartsNothing()
         {

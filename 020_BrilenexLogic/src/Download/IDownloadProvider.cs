@@ -13,6 +13,8 @@ namespace Brilenex.Logic.Download
 	{
 		Task<TryResult<bool>> DownloadMediaTaskAsync(MediaTaskDecoratorBase mediaTask, CancellationToken cancellationToken = default);
 
+		void RemoveTask(MediaTaskDecoratorBase mediaTask);
+
 		void StopProvider();
 	}
 }

@@ -35,6 +35,7 @@ namespace Brilenex.Logic.Workflow.Models
         public override void Pause()
         {
             _downloadCancellation?.Cancel();
+            _downloadProvider.RemoveTask(this);
         }
 
         public async Task<TryResult<bool>> DownloadAsync()
