@@ -27,6 +27,7 @@ using Brilenex.OperatingSystem.Info;
 using Brilenex.OperatingSystem.IO;
 using Brilenex.Settings.Enums;
 using StandIn;
+using TestSupport;
 using Xunit;
 
 namespace Logic.Tests
@@ -85,24 +86,6 @@ namespace Logic.Tests
                 new UpdateChecker(new UpdateInfoBuilder(new VersionInfoBuilder()), api, new AppInfo()),
                 new AppInfo(), new UpdateNeededChecker(), exceptions, settings, new Today());
             return (service, settings, exceptions);
-        }
-
-        [Fact]
-        public async Task TodayComesFromTheBackendElseTheLocalClock()
-        {
-            var www = Temp.Folder();
-            Directory.CreateDirectory(Path.Combine(www, "time"));
-            File.WriteAllText(Path.Combine(www, "routes.json"), "{\"/time/getUtc\": {\"file\": \"time/getUtc\", \"contentType\": \"application/json\"}}");
-            File.WriteAllText(Path.Combine(www, "time", "getUtc"), "{\"time\":\"2024-03-01T23:30:00Z\"}");
-            using (var server = new StandInServer(www))
-            {
-                var clock = new Clock();
-                var backend = new TodayService(clock, new BrilenexApiClient(new HttpClient(), "1", server.BaseUrl, 5).DateTimeApi, new NoWorldTime());
-                var offline = new TodayService(clock, new BrilenexApiClient(new HttpClient(), "1", server.BaseUrl + "none/", 5).DateTimeApi, new NoWorldTime());
-
-                Assert.Equal(new DateTime(2024, 3, 1), await backend.GetAsync());
-                Assert.Equal(clock.UtcNow.Date, await offline.GetAsync());
-            }
         }
 
         [Fact]
@@ -204,6 +187,48 @@ namespace Logic.Tests
             finally
             {
                 CultureInfo.CurrentUICulture = old;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs alone: the date services are asked from another time zone (TZ is process-wide) and world time is
+    /// reached through http_proxy.
+    /// </summary>
+    [Collection("https_proxy")]
+    public class TodayTests
+    {
+        [Fact]
+        public async Task TodayIsTheUtcDateFromTheBackendElseWorldTimeElseTheLocalClock()
+        {
+            var www = Temp.Folder();
+            Directory.CreateDirectory(Path.Combine(www, "time"));
+            File.WriteAllText(Path.Combine(www, "routes.json"), "{\"/time/getUtc\": {\"file\": \"time/getUtc\", \"contentType\": \"application/json\"}}");
+            File.WriteAllText(Path.Combine(www, "time", "getUtc"), "{\"time\":\"2024-03-01T23:30:00+00:00\"}");
+            Directory.CreateDirectory(Path.Combine(www, "worldtimeapi.org", "api", "timezone", "Etc"));
+            File.WriteAllText(Path.Combine(www, "worldtimeapi.org", "api", "timezone", "Etc", "UTC"), "{\"utc_datetime\":\"2024-04-10T23:30:00+00:00\"}");
+            var oldZone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                using (var server = new StandInServer(www))
+                using (new HttpsProxy(server))
+                {
+                    var clock = new Clock();
+                    var backend = new TodayService(clock, new BrilenexApiClient(new HttpClient(), "1", server.BaseUrl, 5).DateTimeApi, new NoWorldTime());
+                    var worldTime = new TodayService(clock, new BrilenexApiClient(new HttpClient(), "1", server.BaseUrl + "none/", 5).DateTimeApi, new WorldTimeApi());
+                    var offline = new TodayService(clock, new BrilenexApiClient(new HttpClient(), "1", server.BaseUrl + "none/", 5).DateTimeApi, new NoWorldTime());
+
+                    Assert.Equal(new DateTime(2024, 3, 1), await backend.GetAsync());
+                    Assert.Equal(new DateTime(2024, 4, 10), await worldTime.GetAsync());
+                    Assert.Equal(clock.UtcNow.Date, await offline.GetAsync());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", oldZone);
+                TimeZoneInfo.ClearCachedData();
             }
         }
     }

@@ -29,14 +29,14 @@ namespace Brilenex.Logic.Today
             {
                 var dateTimeResponse = await _dateTimeApi.GetDateTimeUtcAsync(cancellationToken).ConfigureAwait(false);
 
-                return dateTimeResponse.Date.Date;
+                return dateTimeResponse.Date.ToUniversalTime().Date;
             }
             catch
             {
                 var tryResult = await _worldTimeApi.TryGetUtcTimeAsync(cancellationToken).ConfigureAwait(false);
 
                 // The local clock is used last because the user can change it.
-                return tryResult.IsFaulted ? _clock.UtcNow.Date : tryResult.Value.UtcDateTime.Date;
+                return tryResult.IsFaulted ? _clock.UtcNow.Date : tryResult.Value.UtcDateTime.ToUniversalTime().Date;
             }
         }
     }
