@@ -92,6 +92,15 @@ namespace Licensing.Tests
                 .CheckIsInGroup(new PercentInterval(0, 99), "ab_test_747", groups).GroupName);
         }
 
+        [Fact]
+        public void AudienceLimiter_AdmitsThePercentageOfAHundredIds()
+        {
+            // A one-character id reads as its character code: ids 0..99 leave remainders 0..99.
+            var ids = Enumerable.Range(0, 100).Select(i => new AudienceLimiter(new FixedClientId(((char)i).ToString()))).ToArray();
+
+            Assert.Equal(new[] { 1, 10, 100 }, new ushort[] { 1, 10, 100 }.Select(p => ids.Count(limiter => limiter.CheckInAudience(p))));
+        }
+
         [Theory]
         [InlineData("ab_test_10112", "10112")]
         [InlineData("ab_test_x1", "ab_test_x1")]

@@ -30,9 +30,8 @@ namespace Brilenex.Growth.Audience
             // Abs folds negative remainders, so percent is 0..99.
             var percent = Math.Abs((int)(bigInt % 100));
 
-            // Uses <=, so percent 0..percentage passes; 10 admits 11 of 100 values and 100 admits
-            // all.
-            return percent <= percentage;
+            // Percent 0..percentage-1 passes; 10 admits 10 of 100 values and 100 admits all.
+            return percent < percentage;
         }
 
         private static byte[] ToByteArray(string str) => Encoding.ASCII.GetBytes(str);
