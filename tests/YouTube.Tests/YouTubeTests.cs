@@ -89,7 +89,7 @@ namespace YouTube.Tests
         {
             var playlist = await _site.PlaylistProvider.GetYouTubePlaylistAsync("PLtest0000001");
 
-            Assert.Equal(("My List", 3), (playlist.Title, playlist.HeaderTrackCount));
+            Assert.Equal(("My List", 1204), (playlist.Title, playlist.HeaderTrackCount));
             Assert.Equal(new[] { "vid00000001", "vid00000002", "vid00000003" }, playlist.TrackList.Select(t => t.Id));
             Assert.Contains("ptok", _site.Server.Requests.Single(r => r.Method == "POST").Body);
         }

@@ -382,9 +382,9 @@ namespace Brilenex.MediaSources.YouTube.Logic
         {
             if (trackCountString.IsNullOrWhiteSpace()) return 0;
 
-            // Whitespace is stripped first, so "1 234" parses as 1234; text with any other
-            // characters gives 0.
-            if (!int.TryParse(Regex.Replace(trackCountString, @"\s", ""), out var trackCount))
+            // Every non-digit is stripped first, so "1,234" and "1 234" parse as 1234; text with
+            // no digits gives 0.
+            if (!int.TryParse(Regex.Replace(trackCountString, @"\D", ""), out var trackCount))
             {
                 return 0;
             }
