@@ -38,7 +38,8 @@ namespace Licensing.Tests
         public async Task LicenceCheck_ServerUnreachable_FallsBackToTheSaltedStatusOfThisClientOnly()
         {
             using var rig = new Rig();
-            Assert.False((await rig.Licensing(Rig.Unreachable).CheckSubscriptionAvailableAsync()).Value);
+            // Unlicensed, a check that fails is told apart from the server's "not active".
+            Assert.True((await rig.Licensing(Rig.Unreachable).CheckSubscriptionAvailableAsync()).IsFaulted);
 
             // A paid status stored earlier by the code's own cache (the stand-in server never confirms one).
             new UserSettingsCryptoProductsCache(new StatusEncryptor(rig.ClientId), rig.AppSettings).SetSubscriptionStatus(true);

@@ -59,9 +59,9 @@ namespace Brilenex.Logic.InApps
         private async Task<TryResult<bool>> CheckAndUpdateIsLicenseActive(Task<TryResult<LicenseStatus>> requestFunc)
         {
             var result = await requestFunc.ConfigureAwait(false);
-            if (result.IsFaulted && _isLicensed)
+            if (result.IsFaulted)
             {
-                return new TryResult<bool>(true);
+                return _isLicensed ? new TryResult<bool>(true) : new TryResult<bool>(result.Exception);
             }
 
             var isActive = !result.IsFaulted && result.Value.IsActive;
