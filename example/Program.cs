@@ -132,7 +132,8 @@ namespace Example
                 var host = resolver.GetHostByUrl(url) ?? throw new VideoHostNotResolvedException(url);
                 var check = host.CheckUrl(url);
                 Console.WriteLine($"   host {host.HostType} ({host.GetType().Name}), check {check}");
-                if (check == MediaSourceUrlCheckResult.NeedRedirect)
+                if (check == MediaSourceUrlCheckResult.NeedRedirect || check == MediaSourceUrlCheckResult.Redirect ||
+                    check == MediaSourceUrlCheckResult.RedirectUrl)
                 {
                     url = await host.GetRedirectedUrlAsync(url).ConfigureAwait(false);
                     Console.WriteLine($"   redirected to {url}");
@@ -165,7 +166,7 @@ namespace Example
                 var task = (MediaTaskSingleDecorator)await tasks.GetTaskByMediaId(id, format, isHd).ConfigureAwait(false);
                 Console.WriteLine($"   task #{task.Id} queued");
 
-                var finished = await WatchAsync(task, downloads, licensing, parameters).ConfigureAwait(false);
+                var finished = await WatchAsync(task, licensing, parameters).ConfigureAwait(false);
 
                 var stored = await repository.GetById(task.Id).ConfigureAwait(false);
                 Console.WriteLine($"6. stored task #{stored.Id}: {stored.Status} {stored.State} {stored.FilePath}" +
@@ -196,9 +197,10 @@ namespace Example
 
         /// <summary>
         /// Queues the task and prints its stages until the download ends. Unlicensed with no free
-        /// download left, the provider starts nothing; then the task is taken off the queue.
+        /// download left, the provider starts nothing; then the task is paused, as the application
+        /// does, which takes it off the queue.
         /// </summary>
-        private static async Task<TryResult<bool>> WatchAsync(MediaTaskSingleDecorator task, DownloadProvider downloads,
+        private static async Task<TryResult<bool>> WatchAsync(MediaTaskSingleDecorator task,
             ILicensingService licensing, DownloadParameters parameters)
         {
             var run = task.DownloadAsync();
@@ -217,7 +219,7 @@ namespace Example
                 if (task.Status == MediaTaskStatus.Wait && !licensing.GetIsLicensed() && parameters.FreeDownloadsLeft == 0 && ++waited == 8)
                 {
                     Console.WriteLine("   no free download left today and no licence: the download does not start");
-                    downloads.RemoveTask(task);
+                    task.Pause();
                 }
             }
 

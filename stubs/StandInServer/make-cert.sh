@@ -13,7 +13,8 @@ cd "$tmp"
 hosts="api.downloader.example store.downloader.example downloader.example service.example lookup.example
 install.partners api.github.com github.com api.myip.com worldtimeapi.org checkout.paddle.com v3.paddleapi.com
 data.fixer.io www.youtube.com youtube.com i.ytimg.com i3.ytimg.com vimeo.com player.vimeo.com api.dailymotion.com
-www.dailymotion.com www.tiktok.com www.facebook.com www.instagram.com"
+www.dailymotion.com www.tiktok.com vm.tiktok.com vt.tiktok.com m.tiktok.com www.facebook.com fb.watch
+www.instagram.com"
 san=$(for h in $hosts; do printf 'DNS:%s,' "$h"; done)
 openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 3650 -subj "/CN=Stand-in server CA" \
   -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
