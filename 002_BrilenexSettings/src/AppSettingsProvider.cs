@@ -120,8 +120,9 @@ namespace Brilenex.Settings
                 if (jsonTryResult.IsFaulted)
                     throw jsonTryResult.Exception;
 
+                // A blank file deserializes to null and fails the same way.
                 return new TryResult<IAppSettings>(
-                    JsonConvert.DeserializeObject<AppSettings>(jsonTryResult.Value));
+                    JsonConvert.DeserializeObject<AppSettings>(jsonTryResult.Value) ?? throw new JsonSerializationException("Settings file is empty"));
             }
             catch (Exception ex)
             {

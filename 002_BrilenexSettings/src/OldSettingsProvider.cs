@@ -161,9 +161,9 @@ namespace Brilenex.Settings
                     StringToBool(data, ref oldSettings.IsWindowsStartup);
                     break;
                 case "Volume":
-                    // Parsed with the current culture, so a decimal separator that differs from
-                    // the writer's culture fails or misreads.
-                    if (double.TryParse(data, out var volume))
+                    // Settings files store numbers in the invariant culture, so "0.5" reads the
+                    // same whatever the current culture.
+                    if (double.TryParse(data, NumberStyles.Float, CultureInfo.InvariantCulture, out var volume))
                     {
                         oldSettings.Volume = volume;
                     }

@@ -73,11 +73,11 @@ namespace Brilenex.Growth
                 try
                 {
                     var growthStateAndParameter = await _growthStateChecker.GetStateAndParametersAsync(hypothesis.Key).ConfigureAwait(false);
-                    // A faulted lookup or a still-live hypothesis ends the whole loop, so
-                    // hypotheses after it are not rechecked on this run.
+                    // A faulted lookup or a still-live hypothesis keeps its result; the
+                    // hypotheses after it are still rechecked.
                     if (growthStateAndParameter.IsFaulted || growthStateAndParameter.Value.IsActive)
                     {
-                        break;
+                        continue;
                     }
 
                     var result = HypothesisCheckResult.Inactive();

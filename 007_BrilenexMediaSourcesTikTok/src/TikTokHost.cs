@@ -221,6 +221,10 @@ namespace Brilenex.MediaSources.TikTok
 
                 return new CombinedDownloadMediaInfo(clearUlr, downloadInfo);
             }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
             catch (System.Exception e)
             {
                 throw new MediaSourceException(url, $"Can't resolve {HostType} URL", e);
@@ -228,7 +232,7 @@ namespace Brilenex.MediaSources.TikTok
         }
 
         /// <summary>
-        /// Follows redirects, then turns a mobile or short intermediate link into a full video link
+        /// Follows redirects, then turns a mobile intermediate link into a full video link
         /// through the embed endpoint; otherwise returns the followed URL unchanged.
         /// </summary>
         public async Task<string> GetRedirectedUrlAsync(string url, CancellationToken cancellationToken)
@@ -240,9 +244,9 @@ namespace Brilenex.MediaSources.TikTok
                 return checkUrl;
             }
 
-            // Throws when the followed URL is neither a full nor a mobile video link, including
-            // the empty string a failed request returns.
-            var idFromIntermediate = GetIdFromUrl(checkUrl);
+            // Only a mobile video link carries an id here; any other followed URL, including the
+            // empty string a failed request returns, is returned as it is.
+            var idFromIntermediate = IsValidUrl(checkUrl, UrlMobileVideoFormat) ? GetIdFromUrl(checkUrl) : string.Empty;
 
             if (IsValidRedirectUrl(checkUrl) && !idFromIntermediate.IsNullOrWhiteSpace())
             {
@@ -286,7 +290,7 @@ namespace Brilenex.MediaSources.TikTok
                     return responseMessage.RequestMessage.RequestUri.ToString();
                 }
             }
-            catch
+            catch when (!cancellationToken.IsCancellationRequested)
             {
                 return String.Empty; // Not need detail
             }

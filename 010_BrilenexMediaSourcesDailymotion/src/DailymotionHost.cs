@@ -69,6 +69,8 @@ namespace Brilenex.MediaSources.Dailymotion
         /// </summary>
         private string _cookieFilePath = string.Empty;
 
+        private volatile bool _disposed;
+
         #endregion
 
         #region Constructors
@@ -119,6 +121,8 @@ namespace Brilenex.MediaSources.Dailymotion
                     _cookieFilePath.RemoveFileSafe();
                 }
                 _cookieFilePath = cookieFilePath;
+                // A refresh that ends after Dispose removes its own file.
+                if (_disposed) _cookieFilePath.RemoveFileSafe();
             }
         }
 
@@ -214,6 +218,10 @@ namespace Brilenex.MediaSources.Dailymotion
                 var info = await GetTrackInfoAsync(clearUrl, cancellationToken).ConfigureAwait(false);
                 var videoMediaInfo = SelectDownloadMediaInfo(url, info, resolution);
                 return new CombinedDownloadMediaInfo(url, videoMediaInfo, null);
+            }
+            catch (OperationCanceledException)
+            {
+                throw;
             }
             catch (Exception e)
             {
@@ -332,6 +340,7 @@ namespace Brilenex.MediaSources.Dailymotion
         public void Dispose()
         {
             _cookieProvider.CookieCollectionChanged -= OnCookieCollectionChanged;
+            _disposed = true;
             _cookieFilePath.RemoveFileSafe();
         }
 

@@ -46,8 +46,8 @@ namespace Brilenex.Storage
             _mediaTaskConditionBuilder = mediaTaskConditionBuilder;
             _lock = new AsyncLock();
 
-            // check if db not exist, then create
-            var dbContext = _mediaContextFactory.Create();
+            // check if db not exist, then create; the context is disposed when the constructor ends
+            using var dbContext = _mediaContextFactory.Create();
             // Failures while creating or initialising the database are swallowed here, so
             // construction still succeeds. Any later problem with the schema shows up on the first
             // real query instead.

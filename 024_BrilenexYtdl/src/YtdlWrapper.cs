@@ -130,6 +130,8 @@ namespace Brilenex.Ytdl
                 }
                 catch (Exception exc)
                 {
+                    // A cancelled or failed query stops the process it started.
+                    if (inProcess && !process.HasExited) process.Kill();
                     return new TryResult<IReadOnlyCollection<YtdlTrackInfo>>(exc);
                 }
                 finally
@@ -151,7 +153,7 @@ namespace Brilenex.Ytdl
             var consoleOutput = new List<string>();
             var errorOutput = new List<string>();
 
-            var startInfo = GenerateStartInfo(url, commandLineArguments);
+            var startInfo = GenerateStartInfo("\"" + url.Replace("\"", "%22") + "\"", commandLineArguments);
             var process = new Process
             {
                 StartInfo = startInfo
@@ -181,6 +183,7 @@ namespace Brilenex.Ytdl
 #pragma warning restore CA1031 // Do not catch general exception types
                         {
                             process.Close();
+                            return;
                         }
                     }
                 }

@@ -42,6 +42,7 @@ namespace Hosts.Tests
 
         [Theory]
         [InlineData("tiktok", "vm.tiktok.com/ZMabcdefg/", "m.tiktok.com/v/6900000000000000001.html", "https://www.tiktok.com/@some.one/video/6900000000000000001")]
+        [InlineData("tiktok", "vm.tiktok.com/ZMabcdefg/", "www.tiktok.com/@some.one", "{base}www.tiktok.com/@some.one")]
         [InlineData("facebook", "fb.watch/abcdefghi/", "www.facebook.com/watch/?v=1234567890", "{base}www.facebook.com/watch/?v=1234567890")]
         public async Task ResolvesShortLinks(string host, string shortLink, string target, string expected)
         {

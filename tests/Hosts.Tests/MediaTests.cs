@@ -1,8 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Brilenex.Convert.Models;
+using Brilenex.MediaSources.Dailymotion.Providers;
+using Brilenex.MediaSources.Instagram.Providers;
+using TestSupport;
 using Xunit;
 
 namespace Hosts.Tests
@@ -42,6 +47,34 @@ namespace Hosts.Tests
 
                 Assert.Equal(("Api title", 75, "someone", site.Url("t.jpg")), (info.Title, (int)info.Duration.TotalSeconds, info.AuthorName, info.ThumbnailUrl));
                 Assert.Equal("fields=duration,title,thumbnail_small_url,owner.screenname", site.Server.Requests.Single().Query);
+            }
+        }
+
+        [Fact]
+        public async Task DailymotionPassesCancellationThroughAndAnEmbedPageWithoutLinksGivesNone()
+        {
+            using (var site = new Site("youtube-dl.exe"))
+            using (new HttpsProxy(site.Server))
+            {
+                site.Write("www.dailymotion.com/embed/video/x7tgad0", "<script>var config = {\"qualities\":{\"240\":[{\"type\":\"video/mp4\",\"url\":\"\"}]},\"x\":1};</script>");
+
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => site.Host("dailymotion").GetDownloadMediaInfoAsync(
+                    "https://www.dailymotion.com/video/x7tgad0", 480, 128, ConversionFormat.Mp4, new CancellationToken(true)));
+                Assert.Null(await new DailymotionVideoDownloadInfoProvider().GetAsync("x7tgad0"));
+            }
+        }
+
+        [Fact]
+        public async Task InstagramPageGivesPlainVideoAndPreviewUrls()
+        {
+            using (var site = new Site())
+            {
+                site.Write("p/BxYz12_a", "<meta property=\"og:title\" content=\"A post\" /><meta property=\"og:image\" content=\"https://cdn.example/p.jpg?a=1&amp;b=2\" />" +
+                    "<meta property=\"og:video\" content=\"https://cdn.example/v.mp4?a=1&amp;b=2\" />");
+                var provider = new InstagramMediaInfoProvider(new HttpClient(new ToServer(site.Server.Port)));
+
+                Assert.Equal("https://cdn.example/v.mp4?a=1&b=2", await provider.GetDownloadUrlAsync("https://www.instagram.com/p/BxYz12_a"));
+                Assert.Equal("https://cdn.example/p.jpg?a=1&b=2", (await provider.GetMediaInfoAsync("https://www.instagram.com/p/BxYz12_a")).PreviewSource);
             }
         }
 

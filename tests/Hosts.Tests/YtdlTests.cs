@@ -41,6 +41,29 @@ namespace Hosts.Tests
         }
 
         [Fact]
+        public async Task WrapperPassesTheUrlAsOneArgumentAndStopsACancelledQuery()
+        {
+            using (var site = new Site())
+            {
+                // The program records its arguments, one a line, and marks a second later that it ran to its end.
+                var exe = Path.Combine(site.Bin, "youtube-dl.exe");
+                File.WriteAllText(exe, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$0.args\"\nsleep 1\ntouch \"$0.ended\"\n");
+                System.Diagnostics.Process.Start("chmod", $"755 \"{exe}\"").WaitForExit();
+                var wrapper = (YtdlWrapper)site.Ytdl().Create(YtdlType.Ytdl);
+
+                wrapper.Run("https://example.com/a b", "-f best");
+                Assert.Equal(new[] { "https://example.com/a b", "-f", "best" }, File.ReadAllLines(exe + ".args"));
+
+                File.Delete(exe + ".ended");
+                var result = await wrapper.GetTrackInfoAsync("https://example.com/a", new System.Threading.CancellationTokenSource(300).Token);
+                await Task.Delay(1500);
+
+                Assert.IsAssignableFrom<OperationCanceledException>(result.Exception);
+                Assert.False(File.Exists(exe + ".ended"));
+            }
+        }
+
+        [Fact]
         public async Task UpdateServiceReplacesYoutubeDlWithANewerRelease()
         {
             using (var site = new Site("youtube-dl.exe"))

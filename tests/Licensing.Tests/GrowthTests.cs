@@ -5,6 +5,8 @@ using Brilenex.Growth;
 using Brilenex.Growth.Analytics;
 using Brilenex.Growth.Audience;
 using Brilenex.Growth.Audience.Models;
+using Brilenex.Growth.Hypotheses.Abstract;
+using Brilenex.Growth.Settings;
 using Brilenex.Identification;
 using Brilenex.OperatingSystem.Registry;
 using Xunit;
@@ -71,6 +73,41 @@ namespace Licensing.Tests
             Assert.False(growth.GetCheckResult(ConfigurationTokens.PriceHypothesisId).Value.IsActive);
             Assert.False(growth.GetCheckResult(ConfigurationTokens.PriceHypothesisId).Value.IsActive);
             Assert.Single(rig.Requests("/experiment/byId"));
+        }
+
+        [Fact]
+        public void BackgroundRecheck_DropsEveryHypothesisTheServerNoLongerRuns()
+        {
+            using var rig = new Rig();
+            var live = ConfigurationTokens.RaffleHypothesisId;
+            var ended = new[] { ConfigurationTokens.PriceHypothesisId, ConfigurationTokens.DiscountHypothesisId };
+            foreach (var id in ended.Append(live))
+            {
+                new GrowthSettingsProvider().Save(id, HypothesisCheckResult.EnabledForGroup("B"));
+            }
+            rig.Serve("routes.json", "{\"/experiment/byId?testId=" + live + "\": \"live.json\"}");
+            rig.Serve("live.json", "{\"isActive\":true}");
+            rig.Serve("experiment/byId", "{\"isActive\":false}");
+
+            var growth = rig.Growth();
+            System.Threading.SpinWait.SpinUntil(() => ended.All(id => !growth.GetCheckResult(id).Value.IsActive), 6000);
+
+            Assert.All(ended, id => Assert.False(growth.GetCheckResult(id).Value.IsActive));
+            Assert.True(growth.GetCheckResult(live).IsTestGroup());
+        }
+
+        [Fact]
+        public void AudienceGroupsDivider_GivesTheSameGroupsOnManyThreads()
+        {
+            var groups = Enumerable.Range(0, 100).Select(i => new GroupDefinition(new PercentInterval((uint)i, (uint)i), "G" + i)).ToArray();
+            var ids = Enumerable.Range(0, 500).Select(i => "client-" + i).ToArray();
+            string Group(string id) => new AudienceGroupsDivider(new FixedClientId(id)).CheckIsInGroup(new PercentInterval(0, 99), "ab_test_747", groups).GroupName;
+            var expected = ids.Select(Group).ToArray();
+
+            for (var round = 0; round < 10; round++)
+            {
+                Assert.Equal(expected, ids.AsParallel().AsOrdered().WithDegreeOfParallelism(4).Select(Group).ToArray());
+            }
         }
 
         [Theory]

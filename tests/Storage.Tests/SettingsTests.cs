@@ -42,6 +42,15 @@ namespace Storage.Tests
         }
 
         [Fact]
+        public void BlankSettingsFileFallsBackToDefaults()
+        {
+            var appData = Directory.CreateDirectory(new DirectoryProvider().GetAppDataFolder()).FullName;
+            File.WriteAllText(Path.Combine(appData, "settings.json"), " \n");
+
+            Assert.Equal(new DirectoryProvider().GetDefaultDownloadFolder(), NewProvider().AppSettings.Download.DownloadPath);
+        }
+
+        [Fact]
         public void CorruptSettingsFileFallsBackToOldUserConfig()
         {
             // The folder names under local application data are the code's own.

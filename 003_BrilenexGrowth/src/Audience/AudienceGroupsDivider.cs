@@ -18,7 +18,8 @@ namespace Brilenex.Growth.Audience
     public class AudienceGroupsDivider : IAudienceGroupsDivider
     {
         /// <summary>
-        /// One shared MD5 instance is used by every call, and every instance of this class.
+        /// One shared MD5 instance is used by every call, and every instance of this class; it is
+        /// not thread-safe, so each hash is computed under its lock.
         /// </summary>
         private static readonly HashAlgorithm HashAlgorithm = MD5.Create();
 
@@ -103,7 +104,10 @@ namespace Brilenex.Growth.Audience
                 data[plainText.Count + i] = salt[i];
             }
 
-            return HashAlgorithm.ComputeHash(data);
+            lock (HashAlgorithm)
+            {
+                return HashAlgorithm.ComputeHash(data);
+            }
         }
     }
 }

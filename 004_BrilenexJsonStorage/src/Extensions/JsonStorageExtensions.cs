@@ -66,11 +66,10 @@ namespace Brilenex.JsonStorage.Extensions
                     continue;
                 }
 
-                // Unlike the split branch, there is no fallback to Id when both Name and Title are
-                // missing.
+                // As in the split branch, Id stands in when both Name and Title are missing.
                 ActionHelper.SafeCall(() => mediaSources.Add(new JsonMediaSourceInfo(
                     item.Id!,
-                    (item.Name ?? item.Description?.Title)!,
+                    item.Name ?? item.Description?.Title ?? item.Id!,
                     item.Description?.Artist,
                     item.Description?.Duration,
                     item.Description?.PreviewUrl?.ToString(),

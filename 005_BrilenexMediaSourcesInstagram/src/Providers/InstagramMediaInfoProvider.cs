@@ -83,10 +83,11 @@ namespace Brilenex.MediaSources.Instagram.Providers
             }
 
             // Stripping only works when the tag is written exactly as property then content with "
-            // />"; other attribute order or spacing leaves markup in the result.
+            // />"; other attribute order or spacing leaves markup in the result. The attribute
+            // value is HTML-encoded, so "&amp;" between query parameters becomes "&".
             return downloadUrlMatch.Value
                 .Replace("<meta property=\"og:video\" content=\"", "")
-                .Replace("\" />", "");
+                .Replace("\" />", "").HtmlDecode();
         }
 
         private static string ParsePreviewSource(string pageSource)
@@ -98,7 +99,7 @@ namespace Brilenex.MediaSources.Instagram.Providers
             }
 
             return previewMatch.Value.Replace("<meta property=\"og:image\" content=\"", "")
-                .Replace("\" />", "");
+                .Replace("\" />", "").HtmlDecode();
         }
 
         private static string ParseTitle(string pageSource)

@@ -58,8 +58,8 @@ namespace Brilenex.MediaSources.Dailymotion.Providers
                 return downloadInfos;
             }
 
-            // else try if its indirect link
-            foreach (var autoQuality in qualities.Auto.Where(q => !q.Url.IsNullOrWhiteSpace()))
+            // else try if its indirect link; a quality object without an auto list has none
+            foreach (var autoQuality in (qualities.Auto ?? new List<DailyMotionQuality>()).Where(q => !q.Url.IsNullOrWhiteSpace()))
             {
                 result = await _httpClient.GetStringAsync(autoQuality.Url).ConfigureAwait(false);
 

@@ -55,7 +55,9 @@ namespace Brilenex.Growth.Hypotheses.Abstract.MostlyUsed
                 return HypothesisCheckResult.Inactive();
             }
 
-            // Bad JSON is swallowed here and caught by the validation step below.
+            // Bad JSON is swallowed here and caught by the validation step below; settings from
+            // an earlier check are dropped first so they cannot pass in its place.
+            _growthTestData = null;
             ActionHelper.SafeCall(() => _growthTestData = JsonConvert.DeserializeObject<GrowthTestData>(growthStateAndParameter.Value.Data));
             if (IsTestSettingsValid(_growthTestData) == false)
             {
