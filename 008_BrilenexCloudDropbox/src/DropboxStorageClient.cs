@@ -70,7 +70,7 @@ namespace Brilenex.Cloud.Dropbox {
             if (!string.IsNullOrEmpty(_appSettingsProvider.AppSettings.Cloud.DropboxToken)) {
                 _dropboxClient = new DropboxClient(_appSettingsProvider.AppSettings.Cloud.DropboxToken);
             } else {
-                var token = await GetAccessTokenAsync().ConfigureAwait(false);
+                var token = await GetAccessTokenAsync(cancellationToken).ConfigureAwait(false);
                 // Only a non-blank token is kept and saved. Otherwise IsAuthenticated stays false.
                 if (!string.IsNullOrWhiteSpace(token?.AccessToken)) {
                     _dropboxClient = new DropboxClient(token.AccessToken);
@@ -80,7 +80,7 @@ namespace Brilenex.Cloud.Dropbox {
             }
         }
 
-        private async Task<OAuth2Response> GetAccessTokenAsync() {
+        private async Task<OAuth2Response> GetAccessTokenAsync(CancellationToken cancellationToken) {
             // A listener left by an earlier AuthAsync holds the same prefix. Stopping it makes its
             // pending GetContextAsync throw, which that call turns into
             // OperationCanceledException.
@@ -100,6 +100,8 @@ namespace Brilenex.Cloud.Dropbox {
                                                             RedirectUri, state);
                     http.Prefixes.Add(LoopbackHost);
                     http.Start();
+                    // Cancelling stops the listener, which ends the wait for the browser.
+                    using var cancellation = cancellationToken.Register(http.Stop);
 
                     Process.Start(authorizeUri.ToString());
 
@@ -110,12 +112,14 @@ namespace Brilenex.Cloud.Dropbox {
                     // null.
                     return redirectResult?.State != state ? null : redirectResult;
                 } catch (HttpListenerException) {
-                    // This is reached when a later authentication stops this listener.
+                    // This is reached when a later authentication or a cancellation stops this
+                    // listener.
                     throw new OperationCanceledException("Authentication cancelled by new authentication");
                 } catch (Exception) {
                     // ignored
                 }
 
+                cancellationToken.ThrowIfCancellationRequested();
                 return null;
             }
         }
@@ -149,7 +153,7 @@ namespace Brilenex.Cloud.Dropbox {
                 destinationFileName = destinationFileName.Insert(0, folderParent);
             }
 
-            using (var fileStream = new FileStream(uploadFilePath, FileMode.Open)) {
+            using (var fileStream = new FileStream(uploadFilePath, FileMode.Open, FileAccess.Read)) {
                 await FileChunkUploadAsync(fileStream,
                                            destinationFileName)
                     .ConfigureAwait(false);
@@ -176,9 +180,10 @@ namespace Brilenex.Cloud.Dropbox {
         private async Task HandleOAuth2Redirect(HttpListener http) {
             var context = await http.GetContextAsync().ConfigureAwait(false);
 
-            // Requests to any other path are skipped without a response until the browser hits the
+            // Requests to any other path are closed without content until the browser hits the
             // redirect path.
             while (context.Request.Url.AbsolutePath != RedirectUri.AbsolutePath) {
+                context.Response.Close();
                 context = await http.GetContextAsync().ConfigureAwait(false);
             }
 
@@ -197,6 +202,7 @@ namespace Brilenex.Cloud.Dropbox {
 
             var context = await http.GetContextAsync().ConfigureAwait(false);
             while (context.Request.Url.AbsolutePath != JsRedirectUri.AbsolutePath) {
+                context.Response.Close();
                 context = await http.GetContextAsync().ConfigureAwait(false);
             }
 
@@ -226,8 +232,8 @@ namespace Brilenex.Cloud.Dropbox {
 
         private async Task FileChunkUploadAsync(FileStream fileStream, string filePath) {
             // Chunk count rounds up. A 5 MiB file gives 3 chunks (2, 2 and 1 MiB). A zero-length
-            // file gives 0 chunks, so the loop makes no calls.
-            var numChunks = (int)Math.Ceiling(fileStream.Length / (double)FileUploadChunkSize);
+            // file still gives 1 chunk, so the empty file is created.
+            var numChunks = Math.Max(1, (int)Math.Ceiling(fileStream.Length / (double)FileUploadChunkSize));
             var buffer = new byte[FileUploadChunkSize];
             string sessionId = null;
 

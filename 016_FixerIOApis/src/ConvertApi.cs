@@ -23,8 +23,8 @@ namespace FixerIO.Apis
         public Task<ConvertResponse> ConvertAsync(string fromCurrency, string toCurrency, double amount, CancellationToken cancellationToken = default)
             => _client.GetRequest("convert")
                 .AddQueryParameter("access_key", ConfigurationTokens.ApiKey)
-                .AddQueryParameter("from", fromCurrency.ToUpper())
-                .AddQueryParameter("to", toCurrency.ToUpper())
+                .AddQueryParameter("from", fromCurrency.ToUpperInvariant())
+                .AddQueryParameter("to", toCurrency.ToUpperInvariant())
                 .AddQueryParameter("amount", amount)
                 .ExecuteAsync<ConvertResponse>(cancellationToken);
     }

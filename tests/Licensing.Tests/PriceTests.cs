@@ -29,9 +29,22 @@ namespace Licensing.Tests
             Assert.Equal("product_ids=" + string.Join("%2C", ids) + "&customer_country=DE", rig.Requests("/paddle/v2/prices").Single().Query);
         }
 
+        [Fact]
+        public async Task Prices_OfTheTestGroupGiveTheSharedMonthPriceToBothMonthPlans()
+        {
+            using var rig = new Rig();
+            rig.Serve("experiment/byId", Rig.Experiment("b", "a"));
+            rig.Serve("paddle/v2/prices", "{\"success\":true,\"response\":{\"products\":[{\"product_id\":\"638397\",\"currency\":\"USD\",\"price\":{\"gross\":9.5,\"net\":8}}]}}");
+
+            var prices = await rig.Prices().GetSubscriptionPriceAsync(new[] { SubscriptionType.OneMonth, SubscriptionType.OneMonth905 });
+
+            Assert.Equal(new[] { (SubscriptionType.OneMonth, 9.5), (SubscriptionType.OneMonth905, 9.5) },
+                prices.Select(p => (p.ProductType, p.Price)).OrderBy(p => p.ProductType));
+        }
+
         [Theory]
         [InlineData("a", "b", "622990", 7.99, 22.99)]
-        [InlineData("b", "a", "638397", 9.99, 18.99)]
+        [InlineData("b", "a", "638397", 9.99, 22.99)]
         public async Task Prices_FallBackToTheUsdPricesOfTheUsersGroup(string first, string second, string monthId, double month, double year)
         {
             using var rig = new Rig();

@@ -95,6 +95,23 @@ namespace YouTube.Tests
         }
 
         [Fact]
+        public async Task AnErrorPageForTheContinuationIsRetriedAndTheFirstPageKept()
+        {
+            var playlist = await _site.PlaylistProvider.GetYouTubePlaylistAsync("PLbroken00001");
+
+            Assert.Equal(new[] { "vid00000001", "vid00000002" }, playlist.TrackList.Select(t => t.Id));
+            Assert.Equal(6, _site.Server.Requests.Count(r => r.Method == "POST"));
+        }
+
+        [Fact]
+        public void QueryParserKeepsTheFirstOfARepeatedNameAndEqualsSignsInAValue()
+        {
+            var query = new Brilenex.MediaSources.YouTube.Parsers.YouTubeQueryParser().ParseQueryString("?s=AbC%3D%3D=&&sp=sig&&sp=other&url=http%3A%2F%2Fx");
+
+            Assert.Equal(("AbC===", "sig", "http://x"), (query["s"], query["sp"], query["url"]));
+        }
+
+        [Fact]
         public async Task ListsTheChannelsPlaylists()
         {
             var urls = await _site.PlaylistProvider.GetPlayListsFromPage("https://www.youtube.com/channel/UCtestchannel01");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using FixerIO.Apis;
@@ -45,7 +46,7 @@ namespace Brilenex.InApps.Paddle.SubscriptionPrice
             if (growthProvider.GetCheckResult("ab_test_10112").IsTestGroup())
             {
                 // Test-group ids; OneMonth and OneMonth905 both map to "638397", so a returned
-                // price for that id comes back as OneMonth only.
+                // price for that id is given to both plans.
                 ProductIds = new Dictionary<SubscriptionType, string>
                 {
                     { SubscriptionType.OneMonth, "638397" },
@@ -76,7 +77,11 @@ namespace Brilenex.InApps.Paddle.SubscriptionPrice
                 throw new PaddleUnsuccessfulOperationResultException(
                     "Paddle Api has returned result with unsuccessful flag.");
 
-            return result.Response.Products.SelectArray(w => w.ToSubscriptionPrice(ProductIds));
+            var prices = result.Response.Products.SelectArray(w => w.ToSubscriptionPrice(ProductIds));
+            // Every plan that shares a returned product id gets that product's price.
+            return prices.SelectMany(p => ProductIds.Where(id => id.Value == ProductIds[p.ProductType])
+                    .Select(id => new Models.SubscriptionPrice(id.Key, p.Price, p.PriceNet, p.Currency, p.CurrencyCode)))
+                .ToArray();
         }
     }
 }

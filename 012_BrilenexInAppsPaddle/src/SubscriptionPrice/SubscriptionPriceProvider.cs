@@ -53,7 +53,7 @@ namespace Brilenex.InApps.Paddle.SubscriptionPrice
                     Models.SubscriptionPrice.USD(SubscriptionType.OneMonth, 9.99),
                     Models.SubscriptionPrice.USD(SubscriptionType.OneMonthWithTrial, 0),
                     Models.SubscriptionPrice.USD(SubscriptionType.ThreeMonths, 22.99),
-                    Models.SubscriptionPrice.USD(SubscriptionType.Year, 18.99),
+                    Models.SubscriptionPrice.USD(SubscriptionType.Year, 22.99),
                     Models.SubscriptionPrice.USD(SubscriptionType.Infinite, 28.99),
                     Models.SubscriptionPrice.USD(SubscriptionType.OneMonth905, 9.99),
                     Models.SubscriptionPrice.USD(SubscriptionType.ThreeMonths905, 19.99),

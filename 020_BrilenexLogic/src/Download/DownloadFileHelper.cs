@@ -209,7 +209,7 @@ namespace Brilenex.Logic.Download
                     int over = target.Length - 259;
                     // The shortened title is kept for later iterations, so trimming accumulates as
                     // the suffix grows.
-                    title = title.Substring(0, title.Length - over - mid.Length - 3) + "...";
+                    title = title.Substring(0, title.Length - over - 3) + "...";
                     target = Path.Combine(path, title + mid + "." + format);
                 }
 

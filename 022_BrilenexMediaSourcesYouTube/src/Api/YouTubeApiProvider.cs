@@ -58,7 +58,7 @@ namespace Brilenex.MediaSources.YouTube.Api
                 string               bodyString   = JsonConvert.SerializeObject ( bodyJson );
                 ByteArrayContent     data         = new ByteArrayContent ( Encoding.UTF8.GetBytes ( bodyString ) );
                 Uri                  requestUrl   = new Uri ( _youTubeUrlBuilder.GetYoutubePlayerApiUrl ( innerTubeApiKey ) );
-                HttpResponseMessage  response     = await _androidHttpClient.PostAsync ( requestUrl , data , cancellationToken ).ConfigureAwait(false);
+                using HttpResponseMessage response = await _androidHttpClient.PostAsync ( requestUrl , data , cancellationToken ).ConfigureAwait(false);
 
                 if ( !response.IsSuccessStatusCode )
                 {

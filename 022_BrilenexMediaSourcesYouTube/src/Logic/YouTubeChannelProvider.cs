@@ -45,7 +45,9 @@ namespace Brilenex.MediaSources.YouTube.Logic
             {
                 using (await _lock.LockAsync().ConfigureAwait(false))
                 {
-                    // The previous client is replaced without being disposed.
+                    // The previous client is disposed and replaced; every use of it runs under
+                    // this lock.
+                    _client.Dispose();
                     _client = _youTubeHttpClientFactory.Create(null, true);
                     _cache.Dispose();
                     _cache = new YouTubePageSourceCache();

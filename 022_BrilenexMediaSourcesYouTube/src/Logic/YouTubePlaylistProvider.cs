@@ -12,6 +12,7 @@ using Brilenex.MediaSources.YouTube.Models;
 using Brilenex.MediaSources.YouTube.Parsers;
 using Brilenex.MediaSources.YouTube.Extensions;
 using Brilenex.Threading;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Brilenex.MediaSources.YouTube.Logic
@@ -103,7 +104,9 @@ namespace Brilenex.MediaSources.YouTube.Logic
             {
                 using (await _lock.LockAsync().ConfigureAwait(false))
                 {
-                    // The previous client is replaced without disposal.
+                    // The previous client is disposed and replaced; every use of it runs under
+                    // this lock.
+                    _client.Dispose();
                     _client = _youTubeHttpClientFactory.Create();
                     // Dropped pages were fetched with the old cookies and may differ from what the
                     // new client would get.
@@ -344,9 +347,9 @@ namespace Brilenex.MediaSources.YouTube.Logic
 
         private int GetYouTubePlaylistTrackCount([ValidatedNotNull]  string id)
         {
-            var firstPage = _cache.Get(_youTubeUrlBuilder.GetPlaylistUrl(id));
+            var firstPage = _cache.Get(_youTubeUrlBuilder.GetPlaylistUrl(id)) ?? string.Empty;
 
-            // The cached page may have expired by now; Regex.Match throws on a null input.
+            // The cached page may have expired by now; the count is then 0.
             var trackCountPattern = Regex.Match(firstPage, PlaylistHeaderDetailsPattern, RegexOptions.IgnoreCase);
 
             int trackCount = 0;
@@ -500,6 +503,7 @@ namespace Brilenex.MediaSources.YouTube.Logic
                 // the third retry on, the wait is doubled.
                 while (!IsJsonContainTracks(jsonString) && attempt <= NextLinkMaximumAttemptsCount)
                 {
+                    _client.Dispose();
                     _client = _youTubeHttpClientFactory.Create();
 
                     await WaitHelper.WaitRandomAsync().ConfigureAwait(false);
@@ -582,10 +586,17 @@ namespace Brilenex.MediaSources.YouTube.Logic
         {
             if (jsonString.IsNullOrWhiteSpace()) return false;
 
-            // JObject.Parse throws if the text is not a JSON object, such as an HTML error page.
-            var allTokens = JObject.Parse(jsonString).GetAllTokensWithName(TrackJTokenName);
+            // Text that is not a JSON object, such as an HTML error page, holds no tracks.
+            try
+            {
+                var allTokens = JObject.Parse(jsonString).GetAllTokensWithName(TrackJTokenName);
 
-            return allTokens?.Any() == true;
+                return allTokens?.Any() == true;
+            }
+            catch (JsonReaderException)
+            {
+                return false;
+            }
         }
 
         /// <summary>

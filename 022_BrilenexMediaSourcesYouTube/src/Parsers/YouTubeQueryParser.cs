@@ -22,12 +22,14 @@ namespace Brilenex.MediaSources.YouTube.Parsers
                 queryString = queryString.Substring(queryString.IndexOf('?') + 1);
             }
             
+            // A value keeps any further "=" (base64 padding); a repeated name keeps its first value.
             return queryString.Split(new[] {"&"}, StringSplitOptions.None)
-                .Select(h => h.Split(new[] {"="}, StringSplitOptions.None))
+                .Select(h => h.Split(new[] {"="}, 2, StringSplitOptions.None))
+                .GroupBy(strings => strings[0].Trim())
                 .ToDictionary
                 (
-                    strings => strings[0].Trim(),
-                    strings => strings.Length == 2 ? WebUtility.UrlDecode(strings[1]) : string.Empty
+                    group => group.Key,
+                    group => group.First().Length == 2 ? WebUtility.UrlDecode(group.First()[1]) : string.Empty
                 );
         }
     }
