@@ -67,6 +67,8 @@ namespace Brilenex.MediaSources.Facebook
         
         
         private string _facebookCookieFilePath = string.Empty;
+
+        private volatile bool _disposed;
         
         
         /// <summary>
@@ -109,6 +111,8 @@ namespace Brilenex.MediaSources.Facebook
                     _facebookCookieFilePath.RemoveFileSafe();
                 }
                 _facebookCookieFilePath = filePath;
+                // A refresh that ends after Dispose removes its own file.
+                if (_disposed) _facebookCookieFilePath.RemoveFileSafe();
             }
         }
         
@@ -408,10 +412,12 @@ namespace Brilenex.MediaSources.Facebook
         public void Dispose()
         {
             // Unsubscribes before the file is removed, so a late change event cannot make a new
-            // file, but a refresh already queued may still run.
+            // file; a refresh already queued may still run, and removes its file itself.
             _cookieProvider.CookieCollectionChanged -= OnCookieCollectionChanged;
+            _disposed = true;
             
             _facebookCookieFilePath.RemoveFileSafe();
+            _redirectClient.Dispose();
         }
     }
 }

@@ -136,7 +136,7 @@ namespace Brilenex.Apis
         {
             try
             {
-                var result = await request.ExecuteAsHttpResponseMessageAsync(cancellationToken).ConfigureAwait(false);
+                using var result = await request.ExecuteAsHttpResponseMessageAsync(cancellationToken).ConfigureAwait(false);
                 // A non-success status throws here so the catch below reports it as a failure.
                 result.EnsureSuccessStatusCode();
                 return TryResult.Success;
