@@ -14,8 +14,8 @@ namespace Brilenex.Storage
 		public MediaContext (string connectionString)
 			: base (new SQLiteConnection (connectionString), true)
 		{
-			// The configuration is replaced on every construction; Entity Framework allows this
-			// only before the configuration is first used, and later calls throw.
+			// The configuration is set on every construction; once one is in use, Entity Framework
+			// accepts the same configuration type again, so later contexts are made as the first.
 			DbConfiguration.SetConfiguration (new SQLiteConfiguration ());
 
 			Configuration.LazyLoadingEnabled = true;

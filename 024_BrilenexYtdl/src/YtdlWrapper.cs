@@ -153,7 +153,9 @@ namespace Brilenex.Ytdl
             var consoleOutput = new List<string>();
             var errorOutput = new List<string>();
 
-            var startInfo = GenerateStartInfo("\"" + url.Replace("\"", "%22") + "\"", commandLineArguments);
+            // The address comes last, quoted and after "--", so it stays one argument and is never
+            // read as an option.
+            var startInfo = GenerateStartInfo(string.Empty, commandLineArguments + " -- \"" + url.Replace("\"", "%22") + "\"");
             var process = new Process
             {
                 StartInfo = startInfo

@@ -52,7 +52,7 @@ namespace Hosts.Tests
                 var wrapper = (YtdlWrapper)site.Ytdl().Create(YtdlType.Ytdl);
 
                 wrapper.Run("https://example.com/a b", "-f best");
-                Assert.Equal(new[] { "https://example.com/a b", "-f", "best" }, File.ReadAllLines(exe + ".args"));
+                Assert.Equal(new[] { "-f", "best", "--", "https://example.com/a b" }, File.ReadAllLines(exe + ".args"));
 
                 File.Delete(exe + ".ended");
                 var result = await wrapper.GetTrackInfoAsync("https://example.com/a", new System.Threading.CancellationTokenSource(300).Token);
