@@ -191,9 +191,13 @@ namespace Brilenex.MediaSources.Instagram
 
                 var trackInfo = await GetTrackInfoAsync(metaUrl, cancellationToken).ConfigureAwait(false);
                 var downloadInfo = SelectDownloadMediaInfo(url, trackInfo, resolution, format);
-                // Everything except cancellation-free success is wrapped. Unlike the info method,
-                // an OperationCanceledException here is also wrapped in MediaSourceException.
+                // As in the info method, cancellation passes through and every other failure is
+                // wrapped in MediaSourceException.
                 return new CombinedDownloadMediaInfo(url, downloadInfo, null);
+            }
+            catch (OperationCanceledException)
+            {
+                throw;
             }
             catch (Exception e)
             {

@@ -207,10 +207,14 @@ namespace Brilenex.MediaSources.Facebook
 
                 return new CombinedDownloadMediaInfo(url, mediaInfo, null);
             }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
             catch (Exception e)
             {
-                // Every failure, cancellation included, is wrapped, unlike
-                // GetSourceMediaInfoAsync, which rethrows cancellation unchanged.
+                // Every other failure is wrapped; cancellation passes through, as in
+                // GetSourceMediaInfoAsync.
                 throw new MediaSourceException(url, $"Can't resolve {HostType} URL", e);
             }
         }

@@ -50,16 +50,27 @@ namespace Hosts.Tests
             }
         }
 
-        [Fact]
-        public async Task DailymotionPassesCancellationThroughAndAnEmbedPageWithoutLinksGivesNone()
+        [Theory]
+        [InlineData("dailymotion", "https://www.dailymotion.com/video/x7tgad0")]
+        [InlineData("instagram", "https://www.instagram.com/p/BxYz12_a/")]
+        [InlineData("facebook", "https://www.facebook.com/watch/?v=1234567890")]
+        public async Task DownloadLinksPassCancellationThrough(string host, string url)
         {
             using (var site = new Site("youtube-dl.exe"))
+            {
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => site.Host(host).GetDownloadMediaInfoAsync(
+                    url, 480, 128, ConversionFormat.Mp4, new CancellationToken(true)));
+            }
+        }
+
+        [Fact]
+        public async Task DailymotionEmbedPageWithoutLinksGivesNone()
+        {
+            using (var site = new Site())
             using (new HttpsProxy(site.Server))
             {
                 site.Write("www.dailymotion.com/embed/video/x7tgad0", "<script>var config = {\"qualities\":{\"240\":[{\"type\":\"video/mp4\",\"url\":\"\"}]},\"x\":1};</script>");
 
-                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => site.Host("dailymotion").GetDownloadMediaInfoAsync(
-                    "https://www.dailymotion.com/video/x7tgad0", 480, 128, ConversionFormat.Mp4, new CancellationToken(true)));
                 Assert.Null(await new DailymotionVideoDownloadInfoProvider().GetAsync("x7tgad0"));
             }
         }
