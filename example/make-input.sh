@@ -43,7 +43,7 @@ cat > "$dir/routes.json" <<EOF
 EOF
 echo '<html><title>Facebook</title></html>' > "$dir/www.facebook.com/watch.html"
 here=$(cd "$(dirname "$0")/.." && pwd)
-app=$(sed -n 's/.*ApplicationAppDataRoamingName = "\(.*\)";/\1/p' "$here/009_BrilenexCommon/src/ConfigurationTokens.cs")
+app=$(sed -n 's/.*ApplicationAppDataRoamingName = "\(.*\)";/\1/p' "$here/Brilenex.Common/ConfigurationTokens.cs")
 bin=${XDG_CONFIG_HOME:-$HOME/.config}/$app
 mkdir -p "$bin"
 install -m 755 "$here/stubs/yt-dlp/yt-dlp" "$bin/yt-dlp.exe"
