@@ -37,27 +37,27 @@ namespace Brilenex.MediaSources.YouTube.Parsers
 
             // Collects every entry of any itemSectionRenderer.contents array at any depth, so
             // results spread over several sections end up in one list.
-            var token = jsonJObject
+            var itemJObjects = jsonJObject
                 .SelectTokens("$..itemSectionRenderer.contents")
                 .SelectMany(w => w.Children())
                 .Select(w => w.ToObject<JObject>()).ToArray();
 
-            foreach (var innerToken in token)
+            foreach (var itemJObject in itemJObjects)
             {
                 // Only the first property name picks the kind. An empty entry has no property and
                 // is skipped.
-                var token0 = innerToken.Properties().FirstOrDefault();
-                if (token0 == null)
+                var firstProperty = itemJObject.Properties().FirstOrDefault();
+                if (firstProperty == null)
                     continue;
-                var name0 = token0.Name;
+                var rendererName = firstProperty.Name;
 
                 // A shelf and a single video both go to the track parser under the videoRenderer
                 // name, so videos nested inside a shelf are picked up too.
-                if (name0.IsMatchingIgnoreCase("shelfRenderer") || name0.IsMatchingIgnoreCase(TrackTokenName))
+                if (rendererName.IsMatchingIgnoreCase("shelfRenderer") || rendererName.IsMatchingIgnoreCase(TrackTokenName))
                 {
                     // Videos without an id are already dropped by the track parser.
-                    var youTubeTrack = _youTubeTrackParser.GetTracksFromJObject(innerToken, TrackTokenName).ToArray();
-                    items.AddRange(youTubeTrack
+                    var youTubeTracks = _youTubeTrackParser.GetTracksFromJObject(itemJObject, TrackTokenName).ToArray();
+                    items.AddRange(youTubeTracks
                         .Select(w => new YouTubeSearchResultItem(
                             w.Id,
                             w.Duration,
@@ -71,12 +71,12 @@ namespace Brilenex.MediaSources.YouTube.Parsers
                             descriptionSnippet: w.DescriptionSnippet))
                     );
                 }
-                else if (name0.IsMatchingIgnoreCase("playlistRenderer"))
+                else if (rendererName.IsMatchingIgnoreCase("playlistRenderer"))
                 {
                     // Playlists have no duration or views here, so both are zero. The header track
                     // count becomes VideoCount.
-                    var youTubeTracks = _youTubePlaylistParser.GetPlayListsFromJObject(innerToken).ToArray();
-                    items.AddRange(youTubeTracks.Select(w =>
+                    var youTubePlaylists = _youTubePlaylistParser.GetPlayListsFromJObject(itemJObject).ToArray();
+                    items.AddRange(youTubePlaylists.Select(w =>
                         new YouTubeSearchResultItem(id: w.Id,
                             duration: TimeSpan.Zero,
                             title: w.Title,
@@ -91,11 +91,11 @@ namespace Brilenex.MediaSources.YouTube.Parsers
                     ));
 
                 }
-                else if (name0.IsMatchingIgnoreCase("channelRenderer"))
+                else if (rendererName.IsMatchingIgnoreCase("channelRenderer"))
                 {
                     // The subscriber count stays as display text and is not parsed.
-                    var youTubeTracks = _youTubeChannelParser.GetChannelsFromJObject(innerToken).ToArray();
-                    items.AddRange(youTubeTracks.Select(w =>
+                    var youTubeChannels = _youTubeChannelParser.GetChannelsFromJObject(itemJObject).ToArray();
+                    items.AddRange(youTubeChannels.Select(w =>
                         new YouTubeSearchResultItem(id: w.Id,
                             duration: TimeSpan.Zero,
                             title: w.Title,
