@@ -219,7 +219,7 @@ namespace Brilenex.MediaSources.YouTube.Logic
             {
                 var resultPlaylistUrls = new List<string>();
 
-                string csn = YoutubeUrlValidator.IsValidChannelUrl(url)
+                string channelUrl = YoutubeUrlValidator.IsValidChannelUrl(url)
                     ? _youTubeUrlBuilder.GetChannelUrl(YoutubeUrlValidator.GetChannelIdFromUrl(url))
                     : _youTubeUrlBuilder.GetUserUrl(url);
 
@@ -227,18 +227,18 @@ namespace Brilenex.MediaSources.YouTube.Logic
                 // order.
                 var urlsToParse = new List<string>
                 {
-                    csn,
-                    csn + "/videos",
-                    csn + "/playlists"
+                    channelUrl,
+                    channelUrl + "/videos",
+                    channelUrl + "/playlists"
                 };
 
                 foreach (string currentPage in urlsToParse)
                 {
-                    string sourceTemp;
+                    string pageSource;
 
                     try
                     {
-                        sourceTemp = await _client.GetStringAsync(currentPage).ConfigureAwait(false);
+                        pageSource = await _client.GetStringAsync(currentPage).ConfigureAwait(false);
                     }
                     catch
                     {
@@ -247,15 +247,15 @@ namespace Brilenex.MediaSources.YouTube.Logic
                         continue;
                     }
 
-                    var nextJObj = GetInitialDataJObject(sourceTemp);
+                    var initialDataJObj = GetInitialDataJObject(pageSource);
 
-                    if(nextJObj == null)
+                    if(initialDataJObj == null)
                         continue;
 
-                    var allUrlTokens = nextJObj.SelectTokens(PlaylistUrlJTokenPath).ToArray();
+                    var allUrlTokens = initialDataJObj.SelectTokens(PlaylistUrlJTokenPath).ToArray();
 
                     //add related playlist urls
-                    var relatedPlaylists = nextJObj.SelectTokens(ShelfRendererJTokenPath)
+                    var relatedPlaylists = initialDataJObj.SelectTokens(ShelfRendererJTokenPath)
                         .Where(w => w.SelectTokens(PlaylistUrlJTokenPath).Any(t => t.Value<string>().IsMatchingIgnoreCase(@"videos\?view=")))
                         .SelectMany(w => w.SelectTokens(PlayAllUrlJTokenPath))
                         .Distinct();
@@ -266,7 +266,7 @@ namespace Brilenex.MediaSources.YouTube.Logic
                     // parameter, so the id is taken from "&list=".
                     if (currentPage.EndsWith("/playlists"))
                     {
-                        var playlistsTemp = allUrlTokens
+                        var playlistUrls = allUrlTokens
                             .Where(w => w.Value<string>().StartsWith("/watch?v="))
                             .Distinct()
                             .Select(w => GetPlaylistIdFromUrl(string.Format("{0}", w)))
@@ -275,7 +275,7 @@ namespace Brilenex.MediaSources.YouTube.Logic
                                 _youTubeUrlBuilder.GetPlaylistUrl(w)
                             );
 
-                        resultPlaylistUrls.AddRange(playlistsTemp);
+                        resultPlaylistUrls.AddRange(playlistUrls);
                     }
                     else
                     {
@@ -350,13 +350,13 @@ namespace Brilenex.MediaSources.YouTube.Logic
             var firstPage = _cache.Get(_youTubeUrlBuilder.GetPlaylistUrl(id)) ?? string.Empty;
 
             // The cached page may have expired by now; the count is then 0.
-            var trackCountPattern = Regex.Match(firstPage, PlaylistHeaderDetailsPattern, RegexOptions.IgnoreCase);
+            var trackCountMatch = Regex.Match(firstPage, PlaylistHeaderDetailsPattern, RegexOptions.IgnoreCase);
 
             int trackCount = 0;
 
-            if (trackCountPattern.Success)
+            if (trackCountMatch.Success)
             {
-                trackCount = GetTrackCount(trackCountPattern.Groups["playListSize"].Value);
+                trackCount = GetTrackCount(trackCountMatch.Groups["playListSize"].Value);
             }
 
             // The header pattern is tried first; the sidebar stats are used only when it gives no
@@ -371,11 +371,11 @@ namespace Brilenex.MediaSources.YouTube.Logic
             {
                 // The first text in the first stats entry that parses as a positive number is
                 // taken as the count.
-                var allTracks = playlistSidebarJToken.SelectToken("stats[0]")
+                var trackCounts = playlistSidebarJToken.SelectToken("stats[0]")
                     .GetAllTokensWithName("text").Select(w => GetTrackCount(w?.ToString())).Where(w => w > 0).ToArray();
 
-                if (allTracks.Any())
-                    trackCount = allTracks.First();
+                if (trackCounts.Any())
+                    trackCount = trackCounts.First();
             }
 
             return trackCount;
