@@ -120,8 +120,7 @@ public class YoutubeHost : IMediaSource
 		{
 			case MediaSourceUrlCheckResult.Supported:
 			{
-				string? id = YoutubeUrlValidator.GetVideoIdFromUrl(url);
-				return id;
+				return YoutubeUrlValidator.GetVideoIdFromUrl(url);
 			}
 			case MediaSourceUrlCheckResult.NotSupported:
 				throw new YouTubeException("Wrong URL");

@@ -108,8 +108,7 @@ namespace Brilenex.MediaSources.YouTube.Logic
                     _cache.Add(url, response);
                 }
 
-                string jsonString = _cache.Get(url);
-                return jsonString;
+                return _cache.Get(url);
             }
         }
         /// <summary>
