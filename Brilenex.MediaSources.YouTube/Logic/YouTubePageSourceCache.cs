@@ -64,9 +64,8 @@ namespace Brilenex.MediaSources.YouTube.Logic
         /// </summary>
         public void Dispose()
         {
-            // If Cache is not a MemoryCache the cast throws; if it is null, nothing is disposed.
-            var tempCache = (MemoryCache) Cache;
-            tempCache?.Dispose();
+            // If Cache is null, nothing is disposed.
+            Cache?.Dispose();
         }
 
         #endregion
