@@ -12,11 +12,11 @@ namespace Brilenex.MediaSources.YouTube.Models
         /// NextLinkData defaults to null, meaning no next-page data was given.
         /// </summary>
         public YouTubeSearchResponseData(string query, IReadOnlyCollection<YouTubeSearchResultItem> items,
-            YouTubeNextLinkRequestData nextLinqData = null)
+            YouTubeNextLinkRequestData nextLinkData = null)
         {
             this.Query = query;
             this.Items = items;
-            NextLinkData = nextLinqData;
+            NextLinkData = nextLinkData;
         }
     }
 }
