@@ -24,8 +24,8 @@ namespace Brilenex.MediaSources.YouTube.Parsers
             
             // A value keeps any further "=" (base64 padding); a repeated name keeps its first value.
             return queryString.Split(new[] {"&"}, StringSplitOptions.None)
-                .Select(h => h.Split(new[] {"="}, 2, StringSplitOptions.None))
-                .GroupBy(strings => strings[0].Trim())
+                .Select(parameter => parameter.Split(new[] {"="}, 2, StringSplitOptions.None))
+                .GroupBy(nameAndValue => nameAndValue[0].Trim())
                 .ToDictionary
                 (
                     group => group.Key,
