@@ -30,7 +30,7 @@ public class YouTubeChannelParser : IYouTubeChannelParser
 		var allChannelToken = jObject.GetAllTokensWithName(tokenName);
 		foreach (var channelTryGetResult in allChannelToken
 			         .Select(ParseFromSource)
-			         .Where(trackTryGetResult => trackTryGetResult.IsFound))
+			         .Where(tryGetResult => tryGetResult.IsFound))
 		{
 			yield return channelTryGetResult.Value!;
 		}

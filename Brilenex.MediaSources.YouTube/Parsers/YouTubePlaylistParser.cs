@@ -30,7 +30,7 @@ namespace Brilenex.MediaSources.YouTube.Parsers
             {
                 string playlistId = playlistJToken.SelectToken("playlistId")?.ToString();
                 string title = playlistJToken.SelectToken("title.simpleText")?.ToString();
-                string thumbnails = (playlistJToken.SelectToken("$..thumbnail.thumbnails[0].url") ?? playlistJToken.SelectToken("thumbnails[0].thumbnails[0].url"))?.ToString();
+                string thumbnailLink = (playlistJToken.SelectToken("$..thumbnail.thumbnails[0].url") ?? playlistJToken.SelectToken("thumbnails[0].thumbnails[0].url"))?.ToString();
                 
                 int videoCount = 0;
                 string videoCountText = playlistJToken.SelectToken("videoCount")?.ToString();
@@ -40,13 +40,13 @@ namespace Brilenex.MediaSources.YouTube.Parsers
                 }
 
                 string playlistLink = playlistJToken.SelectToken("navigationEndpoint.commandMetadata.webCommandMetadata.url")?.ToString();
-                string videoLink = playlistLink.IsNullOrWhiteSpace() ? string.Empty : _youTubeUrlBuilder.GetUrlFromRelativePath(playlistLink);
+                string playlistUrl = playlistLink.IsNullOrWhiteSpace() ? string.Empty : _youTubeUrlBuilder.GetUrlFromRelativePath(playlistLink);
 
                 var videoListBuilder = new StringBuilder();
-                foreach (var jToken in playlistJToken.SelectTokens("$..childVideoRenderer"))
+                foreach (var childVideoJToken in playlistJToken.SelectTokens("$..childVideoRenderer"))
                 {
-                    string videoTitle = jToken.SelectToken("title.simpleText")?.ToString();
-                    string videoLengthSecondsText = jToken.SelectToken("lengthText.simpleText")?.ToString();
+                    string videoTitle = childVideoJToken.SelectToken("title.simpleText")?.ToString();
+                    string videoLengthText = childVideoJToken.SelectToken("lengthText.simpleText")?.ToString();
 
                     if (!videoTitle.IsNullOrWhiteSpace())
                     {
@@ -55,7 +55,7 @@ namespace Brilenex.MediaSources.YouTube.Parsers
                             videoListBuilder.Append(" • ");
                         }
 
-                        videoListBuilder.Append(videoTitle + " - " + videoLengthSecondsText);
+                        videoListBuilder.Append(videoTitle + " - " + videoLengthText);
                     }
                 }
 
@@ -63,7 +63,7 @@ namespace Brilenex.MediaSources.YouTube.Parsers
 
                 return playlistId.IsNullOrWhiteSpace()
                     ? TryGetResult.NotFound<YouTubePlayList>()
-                    : TryGetResult.Found(new YouTubePlayList(playlistId, title, thumbnails, videoCount, videoLink, videoTitles));
+                    : TryGetResult.Found(new YouTubePlayList(playlistId, title, thumbnailLink, videoCount, playlistUrl, videoTitles));
             }
             catch
             {
@@ -77,9 +77,9 @@ namespace Brilenex.MediaSources.YouTube.Parsers
         {
             string tokenName = playlistTokenName.IsNullOrWhiteSpace() ? PlayListTokenName : playlistTokenName;
             IReadOnlyCollection<JToken> jTokens = jObject.GetAllTokensWithName(tokenName);
-            foreach (TryGetResult<YouTubePlayList> playList in jTokens.Select(ParseFromSource).Where(trackTryGetResult => trackTryGetResult.IsFound))
+            foreach (TryGetResult<YouTubePlayList> playlistTryGetResult in jTokens.Select(ParseFromSource).Where(tryGetResult => tryGetResult.IsFound))
             {
-                yield return playList.Value;
+                yield return playlistTryGetResult.Value;
             }
         }
     }
