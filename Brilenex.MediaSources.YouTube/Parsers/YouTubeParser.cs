@@ -124,8 +124,8 @@ namespace Brilenex.MediaSources.YouTube.Parsers
             {
                 var ytPlayerConfigObject = YtPlayerConfigJsonParsePatterns
                     .Select(pattern => Regex.Match(pageSource, pattern, RegexOptionsMlCiIc))
-                    .Where(funcMatch => funcMatch.Success)
-                    .Select(funcMatch => funcMatch.Result("$1"))
+                    .Where(match => match.Success)
+                    .Select(match => match.Result("$1"))
                     .Select(ExtractJson)
                     .Select(GetJObjectWithYtInitialPlayerResponse)
                     .FirstOrDefault(w => w != null);
@@ -162,7 +162,7 @@ namespace Brilenex.MediaSources.YouTube.Parsers
 
             try
             {
-                var ytPlayerConfigObject = YtPlayerWebPlayerContextConfigJsonParsePatterns
+                var webPlayerContextConfigObject = YtPlayerWebPlayerContextConfigJsonParsePatterns
                     .Select(pattern => Regex.Match(pageSource, pattern, RegexOptionsMlCiIc))
                     .Where(w => w.Success)
                     .Select(w => w.Result("$1"))
@@ -170,7 +170,7 @@ namespace Brilenex.MediaSources.YouTube.Parsers
                     .Select(GetJObjectWithYtPlayerWebPlayerContextConfig)
                     .FirstOrDefault(w => w != null);
 
-                return ytPlayerConfigObject;
+                return webPlayerContextConfigObject;
             }
             catch (Exception exception)
             {
@@ -264,7 +264,7 @@ namespace Brilenex.MediaSources.YouTube.Parsers
                 return new ArgumentNullException(nameof(pageSource)).ToFailedTryResult();
             }
 
-            var match = Regex.Match(pageSource, YtInitialPlayerResponsePattern, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.CultureInvariant);
+            var match = Regex.Match(pageSource, YtInitialPlayerResponsePattern, RegexOptionsMlCiIc);
             if (!match.Success)
             {
                 return new Exception("YtInitialPlayerResponsePattern not found").ToFailedTryResult();
