@@ -22,7 +22,7 @@ namespace Brilenex.Storage
 		{
 			var repositoryPath = _repositoryPathBuilder.GetPath ();
 			// ForeignKeys must stay true; SQLite ignores the cascade on parent_id without it.
-			var connectionString = new SQLiteConnectionStringBuilder {
+			var connectionStringBuilder = new SQLiteConnectionStringBuilder {
 				DataSource = repositoryPath,
 				ReadOnly = false,
 				PageSize = 65536,
@@ -30,7 +30,7 @@ namespace Brilenex.Storage
 				ForeignKeys = true
 			};
 
-			return connectionString.ToString ();
+			return connectionStringBuilder.ToString ();
 		}
 	}
 }
