@@ -54,19 +54,15 @@ namespace Brilenex.Storage.Models
             Id = mediaTaskEntity.Id;
             Added = mediaTaskEntity.Added;
             Changed = mediaTaskEntity.Changed;
-            {
-                var conversionFormatText = mediaTaskEntity.ConversionFormat;
+            // The TryParse result is ignored. Unknown or empty text leaves the default value,
+            // the first member of ConversionFormat.
+            Enum.TryParse(
+                mediaTaskEntity.ConversionFormat,
+                ignoreCase: true,
+                out ConversionFormat conversionFormat
+            );
 
-                // The TryParse result is ignored. Unknown or empty text leaves the default value,
-                // the first member of ConversionFormat.
-                Enum.TryParse(
-                    conversionFormatText,
-                    ignoreCase: true,
-                    out ConversionFormat conversionFormat
-                );
-
-                ConversionFormat = conversionFormat;   
-            }
+            ConversionFormat = conversionFormat;   
             ConversionParameters = new ConversionParameters(mediaTaskEntity.ConversionParameters);
             // Duration is stored in seconds; for example 90.5 becomes 1 minute 30.5 seconds. A
             // null value becomes zero.
@@ -76,30 +72,21 @@ namespace Brilenex.Storage.Models
             PreviewUrl = mediaTaskEntity.PreviewUrl;
             MediaId = mediaTaskEntity.MediaId;
             UploaderId = mediaTaskEntity.UploaderId;
+            // Unparsable text keeps the default, Ok. Likewise Status defaults to Wait and Type
+            // defaults to Single.
+            if (Enum.TryParse<MediaTaskState>(mediaTaskEntity.State, ignoreCase: true, out var state))
             {
-                var stateText = mediaTaskEntity.State;
-                // Unparsable text keeps the default, Ok. Likewise Status defaults to Wait and Type
-                // defaults to Single.
-                if (Enum.TryParse<MediaTaskState>(stateText, ignoreCase: true, out var state))
-                {
-                    State = state;
-                }
+                State = state;
             }
+            if (Enum.TryParse<MediaTaskStatus>(mediaTaskEntity.Status, ignoreCase: true, out var status))
             {
-                var statusText = mediaTaskEntity.Status;
-                if (Enum.TryParse<MediaTaskStatus>(statusText, ignoreCase: true, out var status))
-                {
-                    Status = status;
-                }
+                Status = status;
             }
             Title = mediaTaskEntity.Title;
             Url = mediaTaskEntity.Url;
+            if (Enum.TryParse<MediaTaskType>(mediaTaskEntity.Type, ignoreCase: true, out var type))
             {
-                var typeText = mediaTaskEntity.Type;
-                if (Enum.TryParse<MediaTaskType>(typeText, ignoreCase: true, out var type))
-                {
-                    Type = type;
-                }
+                Type = type;
             }
             Initialized = mediaTaskEntity.Initialized ?? false;
             // Recurses through the whole subtree. This requires Children to be loaded; the entity
