@@ -30,9 +30,9 @@ namespace Brilenex.InApps.Paddle.Cache
         {
             // Parsing ignores case and also accepts numeric text, so "905" maps to ThreeMonths905.
             // Any text that does not parse throws.
-            if (Enum.TryParse(key, true, out SubscriptionType subscriptionTypes))
+            if (Enum.TryParse(key, true, out SubscriptionType subscriptionType))
             {
-                return subscriptionTypes;
+                return subscriptionType;
             }
 
             throw new ArgumentOutOfRangeException(nameof(key));
