@@ -10,7 +10,6 @@ using Dropbox.Api;
 using Dropbox.Api.Files;
 using Brilenex.Framework;
 using Brilenex.Settings;
-using TaskEx = System.Threading.Tasks.Task;
 
 namespace Brilenex.Cloud.Dropbox {
     /// <summary>
@@ -86,7 +85,7 @@ namespace Brilenex.Cloud.Dropbox {
             // OperationCanceledException.
             if (_lastHttpListener?.IsListening == true) {
                 _lastHttpListener.Stop();
-                await TaskEx.Delay(100).ConfigureAwait(false);
+                await Task.Delay(100).ConfigureAwait(false);
             }
 
             using (var http = new HttpListener()) {
@@ -126,7 +125,7 @@ namespace Brilenex.Cloud.Dropbox {
 
         /// <inheritdoc />
         public Task<bool> CheckIsCredentialSavedAsync(CancellationToken cancellationToken = default)
-            => TaskEx.FromResult(!string.IsNullOrEmpty(_appSettingsProvider.AppSettings.Cloud.DropboxToken));
+            => Task.FromResult(!string.IsNullOrEmpty(_appSettingsProvider.AppSettings.Cloud.DropboxToken));
 
         /// <inheritdoc />
         public Task SignOutAsync(CancellationToken cancellationToken = default) {
@@ -139,7 +138,7 @@ namespace Brilenex.Cloud.Dropbox {
                 _dropboxClient = null;
             }
 
-            return TaskEx.FromResult((object)null);
+            return Task.FromResult((object)null);
         }
 
         /// <inheritdoc />
