@@ -44,7 +44,7 @@ namespace Brilenex.ID3Tags.PreviewDownloader
             }
             catch (Exception e)
             {
-                return (TryResult<Stream>)e.ToFailedTryResult();
+                return e.ToFailedTryResult();
             }
         }
     }
