@@ -58,8 +58,8 @@ namespace Brilenex.Growth.Audience
             //
             // Getting a group.
             //
-            var saltedClientId = $":2hgdgf734:{salt}:98hnh97vg93:";
-            var groupRemainder = GetRemainder(clientId, saltedClientId);
+            var groupSalt = $":2hgdgf734:{salt}:98hnh97vg93:";
+            var groupRemainder = GetRemainder(clientId, groupSalt);
 
             // The first group whose interval holds the remainder wins; overlapping intervals
             // favour earlier entries, and a remainder outside every interval means no group.
