@@ -32,9 +32,9 @@ namespace Brilenex.Growth.Hypotheses.Abstract.MostlyUsed
         /// </summary>
         public HypothesisCheckResult Check()
         {
-            var languageResult = _clientCountryProvider.GetCountryCodeAsync().GetAwaiter().GetResult();
+            var countryCodeResult = _clientCountryProvider.GetCountryCodeAsync().GetAwaiter().GetResult();
             // Country codes are compared ignoring case, so "DE" also matches.
-            return !_isFirstRunProvider.IsFirstRun || languageResult.IsFaulted || !languageResult.Value.IsEqualsIgnoreCase("de")
+            return !_isFirstRunProvider.IsFirstRun || countryCodeResult.IsFaulted || !countryCodeResult.Value.IsEqualsIgnoreCase("de")
                 ? HypothesisCheckResult.Inactive()
                 : _hypothesisChecker.Check();
         }

@@ -32,8 +32,8 @@ namespace Brilenex.Growth.Hypotheses.Abstract.MostlyUsed
         /// </summary>
         public HypothesisCheckResult Check()
         {
-            var languageResult = _clientCountryProvider.GetCountryCodeAsync().GetAwaiter().GetResult();
-            return !_isFirstRunProvider.IsFirstRun || languageResult.IsFaulted || languageResult.Value.IsEqualsIgnoreCase("de")
+            var countryCodeResult = _clientCountryProvider.GetCountryCodeAsync().GetAwaiter().GetResult();
+            return !_isFirstRunProvider.IsFirstRun || countryCodeResult.IsFaulted || countryCodeResult.Value.IsEqualsIgnoreCase("de")
                 ? HypothesisCheckResult.Inactive()
                 : _hypothesisChecker.Check();
         }
