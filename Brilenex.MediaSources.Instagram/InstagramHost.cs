@@ -108,8 +108,7 @@ namespace Brilenex.MediaSources.Instagram
                 throw new InstagramException("Wrong URL");
             }
 
-            var id = match.Groups["id"].Value;
-            return id;
+            return match.Groups["id"].Value;
         }
 
         /// <summary>
@@ -298,13 +297,13 @@ namespace Brilenex.MediaSources.Instagram
                 .Where(w => w.Ext.IsEqualsIgnoreCase("mp4"))
                 .ToArray();
             var allMp4Formats = formats.Where(w => w.Ext.IsEqualsIgnoreCase("mp4")).ToArray();
-            var format1 = mp4Formats.FirstOrDefault() ?? allMp4Formats.FirstOrDefault();
-            if (format1 is null)
+            var selectedFormat = mp4Formats.FirstOrDefault() ?? allMp4Formats.FirstOrDefault();
+            if (selectedFormat is null)
             {
                 throw new InstagramException("Cannot get download url");
             }
 
-            return VideoFormatInfoToDownloadMediaInfo(url, format1);
+            return VideoFormatInfoToDownloadMediaInfo(url, selectedFormat);
         }
 
         private DownloadMediaInfo VideoFormatInfoToDownloadMediaInfo(string url, YtdlFormatInfo format)
