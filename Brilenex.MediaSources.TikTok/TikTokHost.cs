@@ -32,7 +32,7 @@ namespace Brilenex.MediaSources.TikTok
         #region consts
 
         private const string DefaultVideoOldUrlFormat = "https://www.tiktok.com/video/{0}";
-        private const string DefaultVideoUlrFormat = "https://www.tiktok.com/@{0}/video/{1}";
+        private const string DefaultVideoUrlFormat = "https://www.tiktok.com/@{0}/video/{1}";
 
         private const string DefaultUserUrlFormat = "https://www.tiktok.com/@{0}";
 
@@ -153,21 +153,21 @@ namespace Brilenex.MediaSources.TikTok
 
                 // A mobile link yields an id but no clear URL, so it fails here; such links have
                 // to be redirected first.
-                var clearUlr = GetClearVideoUrl(url);
+                var clearUrl = GetClearVideoUrl(url);
 
-                if (clearUlr.IsNullOrWhiteSpace())
+                if (clearUrl.IsNullOrWhiteSpace())
                 {
                     throw new System.Exception("Can't parse link");
                 }
 
-                var trackInfo = await GetTrackInfoAsync(clearUlr, cancellationToken).ConfigureAwait(false); // Need clear url for get by ytdl
+                var trackInfo = await GetTrackInfoAsync(clearUrl, cancellationToken).ConfigureAwait(false); // Need clear url for get by ytdl
 
                 return new SourceMediaInfo(
                     title: GetTitle(id, trackInfo),
                     duration: TimeSpan.FromSeconds(trackInfo.Duration),
                     authorName: trackInfo.Uploader,
                     thumbnailUrl: trackInfo.DefaultThumbnail,
-                    clearUrl:  clearUlr);
+                    clearUrl:  clearUrl);
             }
             catch (OperationCanceledException)
             {
@@ -208,18 +208,18 @@ namespace Brilenex.MediaSources.TikTok
         {
             try
             {
-                var clearUlr = GetClearVideoUrl(url);
+                var clearUrl = GetClearVideoUrl(url);
 
-                if (clearUlr.IsNullOrWhiteSpace())
+                if (clearUrl.IsNullOrWhiteSpace())
                 {
                     throw new System.Exception("Can't parse link");
                 }
 
-                var trackInfo = await GetTrackInfoAsync(clearUlr, cancellationToken).ConfigureAwait(false);
+                var trackInfo = await GetTrackInfoAsync(clearUrl, cancellationToken).ConfigureAwait(false);
 
-                var downloadInfo = SelectDownloadMediaInfo(clearUlr, trackInfo, resolution);
+                var downloadInfo = SelectDownloadMediaInfo(clearUrl, trackInfo, resolution);
 
-                return new CombinedDownloadMediaInfo(clearUlr, downloadInfo);
+                return new CombinedDownloadMediaInfo(clearUrl, downloadInfo);
             }
             catch (OperationCanceledException)
             {
@@ -438,7 +438,7 @@ namespace Brilenex.MediaSources.TikTok
             var userName = match.Groups["user"].Value;
             var videoId = match.Groups["videoId"];
 
-            return string.Format(DefaultVideoUlrFormat, userName, videoId);
+            return string.Format(DefaultVideoUrlFormat, userName, videoId);
         }
 
         /// <summary>
