@@ -35,14 +35,13 @@ namespace Brilenex.MediaSources.Dailymotion.Providers
             var jObject = JObject.Parse(response);
             // Missing keys become empty strings instead of null. The duration is read as whole
             // seconds; a non-integer value gives zero.
-            var info = new DailymotionMediaInfo(
+            return new DailymotionMediaInfo(
                 $"{jObject["title"]}",
-                int.TryParse(jObject["duration"]?.ToString(), out var milliseconds) 
-                    ? TimeSpan.FromSeconds(milliseconds) 
+                int.TryParse(jObject["duration"]?.ToString(), out var seconds) 
+                    ? TimeSpan.FromSeconds(seconds) 
                     : TimeSpan.Zero,
                 $"{jObject["owner.screenname"]}",
                 $"{jObject["thumbnail_small_url"]}");
-            return info;
         }
     }
 }
