@@ -154,7 +154,7 @@ namespace Brilenex.MediaSources.Dailymotion
 
         public string GetUrlById(string id)
         {
-            if (Framework.StringExtensions.IsNullOrWhiteSpace(id))
+            if (id.IsNullOrWhiteSpace())
             {
                 throw new DailymotionException("Wrong id");
             }
@@ -319,18 +319,18 @@ namespace Brilenex.MediaSources.Dailymotion
             var ytdlWrapper = _ytdlWrapperFactory.Create(ytdlType);
             if (ytdlWrapper == null)
             {
-                return (TryResult<YtdlTrackInfo>) new YtdlException("Ytdl not initialized").ToFailedTryResult();
+                return new YtdlException("Ytdl not initialized").ToFailedTryResult();
             }
             var additionalArguments = _cookieFilePath.IsSignificant() ? $"--cookies \"{_cookieFilePath}\"" : string.Empty;
             var trackInfoResult = await ytdlWrapper.GetTrackInfoAsync(url, cancellationToken, additionalArguments).ConfigureAwait(false);
             if (trackInfoResult.IsFaulted)
             {
-                return (TryResult<YtdlTrackInfo>) trackInfoResult.ChangePayload();
+                return trackInfoResult.ChangePayload();
             }
             // Only the first entry of the result is used; an empty list counts as a failure.
             var trackInfo = trackInfoResult.Value.FirstOrDefault();
             return trackInfo != null
-                ? (TryResult<YtdlTrackInfo>) trackInfo
+                ? trackInfo
                 : new TryResult<YtdlTrackInfo>(new YtdlException("Can't parse track info"));
         }
 
