@@ -259,22 +259,22 @@ namespace Brilenex.MediaSources.Facebook
                     return _cache.Get(url);
                 }
 
-                var resultHttp = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YtdlpCommunity, cancellationToken).ConfigureAwait(false);
-                if (resultHttp.IsFaulted)
+                var trackInfoResult = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.YtdlpCommunity, cancellationToken).ConfigureAwait(false);
+                if (trackInfoResult.IsFaulted)
                 {
                     // yt-dlp is tried first; youtube-dl is tried only when it faults, and its
                     // result replaces the first one.
-                    resultHttp = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.Ytdl, cancellationToken).ConfigureAwait(false);
+                    trackInfoResult = await GetYtdlTrackInfoByConfigurationAsync(url, YtdlType.Ytdl, cancellationToken).ConfigureAwait(false);
                 }
 
-                if (resultHttp.IsFaulted)
+                if (trackInfoResult.IsFaulted)
                 {
                     // Only the second failure is rethrown, so the yt-dlp exception
                     // is lost when both fail.
-                    throw resultHttp.Exception;
+                    throw trackInfoResult.Exception;
                 }
-                _cache.Add(url, resultHttp.Value);
-                return resultHttp.Value;
+                _cache.Add(url, trackInfoResult.Value);
+                return trackInfoResult.Value;
             }
         }
 
@@ -288,8 +288,8 @@ namespace Brilenex.MediaSources.Facebook
             
             // The cookie path is quoted so paths with spaces stay one argument; with no cookie
             // file, an empty argument string is passed.
-            string cookieUrl = _facebookCookieFilePath.IsSignificant() ? $"--cookies \"{_facebookCookieFilePath}\"" : string.Empty;
-            TryResult<IReadOnlyCollection<YtdlTrackInfo>> result = await ytdlWrapper.GetTrackInfoAsync(url, cancellationToken, cookieUrl).ConfigureAwait(continueOnCapturedContext: false);
+            string additionalArguments = _facebookCookieFilePath.IsSignificant() ? $"--cookies \"{_facebookCookieFilePath}\"" : string.Empty;
+            TryResult<IReadOnlyCollection<YtdlTrackInfo>> result = await ytdlWrapper.GetTrackInfoAsync(url, cancellationToken, additionalArguments).ConfigureAwait(continueOnCapturedContext: false);
             if (result.IsFaulted)
             {
                 return result.ChangePayload();
