@@ -8,7 +8,7 @@ namespace Brilenex.MediaSources.Vimeo.Models
     public class VimeoThumbnailInfo
     {
         [JsonProperty("1280")]
-        public string Width1920 { get; set; }
+        public string Width1280 { get; set; }
         
         [JsonProperty("960")]
         public string Width960 { get; set; }
