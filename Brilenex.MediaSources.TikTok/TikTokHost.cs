@@ -49,7 +49,7 @@ namespace Brilenex.MediaSources.TikTok
         /// <summary>
         /// The dot before "tiktok" is unescaped, so it matches any character there.
         /// </summary>
-        private const string UrlMobileVideoFormat = @"(?:https?:\/\/|\/\/)?m.tiktok\.com\/(?:v|video)\/(?<videoId>\d+)";
+        private const string UrlMobileVideoPattern = @"(?:https?:\/\/|\/\/)?m.tiktok\.com\/(?:v|video)\/(?<videoId>\d+)";
 
         /// <summary>
         /// Short-link codes need at least nine word characters; these links only ever point at
@@ -108,7 +108,7 @@ namespace Brilenex.MediaSources.TikTok
                 return matchDefault.Groups["videoId"].Value;
             }
 
-            var matchMobile = Regex.Match(trimmedUrl, UrlMobileVideoFormat, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+            var matchMobile = Regex.Match(trimmedUrl, UrlMobileVideoPattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
             if (matchMobile.Success)
             {
                 return matchMobile.Groups["videoId"].Value; // Not using groups user
@@ -246,7 +246,7 @@ namespace Brilenex.MediaSources.TikTok
 
             // Only a mobile video link carries an id here; any other followed URL, including the
             // empty string a failed request returns, is returned as it is.
-            var idFromIntermediate = IsValidUrl(checkUrl, UrlMobileVideoFormat) ? GetIdFromUrl(checkUrl) : string.Empty;
+            var idFromIntermediate = IsValidUrl(checkUrl, UrlMobileVideoPattern) ? GetIdFromUrl(checkUrl) : string.Empty;
 
             if (IsValidRedirectUrl(checkUrl) && !idFromIntermediate.IsNullOrWhiteSpace())
             {
@@ -425,7 +425,7 @@ namespace Brilenex.MediaSources.TikTok
 
         private bool IsValidUserUrl(string url) => IsValidUrl(url, UrlUserValidationPattern);
 
-        private bool IsValidRedirectUrl(string url) => IsValidUrl(url, UrlShortPattern) || IsValidUrl(url, UrlMobileVideoFormat);
+        private bool IsValidRedirectUrl(string url) => IsValidUrl(url, UrlShortPattern) || IsValidUrl(url, UrlMobileVideoPattern);
 
         private string GetClearVideoUrl(string url)
         {
