@@ -54,7 +54,7 @@ namespace Brilenex.Apis
             catch (Exception exception)
             {
                 // Any exception, including timeout and cancellation, becomes a failed result.
-                return (TryResult<List<InstallPartnersOfferResponse>>)exception.ToFailedTryResult();
+                return exception.ToFailedTryResult();
             }
         }
 
