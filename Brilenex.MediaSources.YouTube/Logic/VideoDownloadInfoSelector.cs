@@ -61,10 +61,10 @@ namespace Brilenex.MediaSources.YouTube.Logic
             }
 
             // An exact resolution match is accepted only when its source type suits the container:
-            // N3U8 for Mpeg, DownloadUrl for Mp4.
+            // M3U8 for Mpeg, DownloadUrl for Mp4.
             result = infos.FirstOrDefault(s => s.AdaptiveType == AdaptiveType.Video
                 && s.Resolution == preferredResolution
-                && ((s.SourceMediaType == SourceMediaType.N3U8 && format == ConversionFormat.Mpeg) || (s.SourceMediaType == SourceMediaType.DownloadUrl && format == ConversionFormat.Mp4)));
+                && ((s.SourceMediaType == SourceMediaType.M3U8 && format == ConversionFormat.Mpeg) || (s.SourceMediaType == SourceMediaType.DownloadUrl && format == ConversionFormat.Mp4)));
             if (result != null)
                 return CheckSelected(result, infos, preferredResolution, preferredAudioBitrate, format);
 
@@ -76,7 +76,7 @@ namespace Brilenex.MediaSources.YouTube.Logic
                         goto case ConversionFormat.Mkv;
                     return CheckSelected(result, infos, preferredResolution, preferredAudioBitrate, format);
                 case ConversionFormat.Mpeg:
-                    result = GetBestVideoDownloadInfo(infos, preferredResolution, SourceMediaType.N3U8);
+                    result = GetBestVideoDownloadInfo(infos, preferredResolution, SourceMediaType.M3U8);
                     if (result == null)
                         goto case ConversionFormat.Mkv;
                     return CheckSelected(result, infos, preferredResolution, preferredAudioBitrate, format);

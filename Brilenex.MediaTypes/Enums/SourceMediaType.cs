@@ -16,6 +16,6 @@ namespace Brilenex.MediaTypes.Enums
         ThreeGp,
         AudioDownloadUrl,
         DownloadUrl,
-        N3U8
+        M3U8
     }
 }
