@@ -83,17 +83,17 @@ namespace Brilenex.Settings
 
             var oldSettings = new OldSettings();
 
-            foreach (var c in doc.Elements())
+            foreach (var settingsGroup in doc.Elements())
             {
-                if (c.Name.LocalName != "userSettings" && c.Name.LocalName != "applicationSettings")
+                if (settingsGroup.Name.LocalName != "userSettings" && settingsGroup.Name.LocalName != "applicationSettings")
                     continue;
 
-                foreach (var m in c.Elements())
+                foreach (var settingsSection in settingsGroup.Elements())
                 {
-                    if (m.Name.LocalName != "FlvtoYoutubeDownloader.Redesign.Properties.Settings" && m.Name.LocalName != "MediaDownloader.Redesign.Properties.Settings")
+                    if (settingsSection.Name.LocalName != "FlvtoYoutubeDownloader.Redesign.Properties.Settings" && settingsSection.Name.LocalName != "MediaDownloader.Redesign.Properties.Settings")
                         continue;
 
-                    foreach (var setting in m.Elements())
+                    foreach (var setting in settingsSection.Elements())
                     {
                         try
                         {
@@ -238,8 +238,8 @@ namespace Brilenex.Settings
         /// </summary>
         private void StringToBool(string value, ref bool parameter)
         {
-            if(bool.TryParse(value, out var p))
-                parameter = p;
+            if(bool.TryParse(value, out var parsedValue))
+                parameter = parsedValue;
         }
     }
 }
