@@ -56,13 +56,13 @@ namespace Brilenex.Settings
             {
                 // Serializes the cached instance, which triggers a load first if nothing was read
                 // yet.
-                var text = JsonConvert.SerializeObject(AppSettings, Formatting.Indented);
+                var settingsJson = JsonConvert.SerializeObject(AppSettings, Formatting.Indented);
                 var dir = Path.GetDirectoryName(_settingsFilePath);
                 // Path.GetDirectoryName can return null or empty for a bare file name, so
                 // directory creation is skipped then.
                 if (!dir.IsNullOrWhiteSpace())
                     dir.CreateDirectoryIfMissing();
-                _fileProvider.WriteAllText(_settingsFilePath, text);
+                _fileProvider.WriteAllText(_settingsFilePath, settingsJson);
 
                 // Raised only after the write succeeded; a handler that throws is wrapped as a
                 // save failure too.
@@ -97,14 +97,13 @@ namespace Brilenex.Settings
             {
                 // Only the fresh-defaults branch sets DownloadPath; imported settings keep
                 // whatever path the XML held, possibly null.
-                var appSettings = new AppSettings
+                return new AppSettings
                 {
                     Download =
                     {
                         DownloadPath = _directoryProvider.GetDefaultDownloadFolder()
                     }
                 };
-                return appSettings;
             }
 
             return oldSettingsTryResult.Value;
