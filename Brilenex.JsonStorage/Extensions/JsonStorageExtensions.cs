@@ -34,15 +34,15 @@ namespace Brilenex.JsonStorage.Extensions
             {
                 // Any child entries make the item a playlist, even when there is only one.
                 var mediaSourceType = item.Children?.Values?.Count > 0 ? MediaSourceType.Playlist : MediaSourceType.Video;
-                var hdChildren = item.Children?.Values?.GroupBy(w => new { w.Hd, w.Format }).ToList();
-                var hdChildrenCount = hdChildren?.Count;
+                var childGroups = item.Children?.Values?.GroupBy(w => new { w.Hd, w.Format }).ToList();
+                var childGroupCount = childGroups?.Count;
 
                 // Children saved with more than one Hd/Format mix split the playlist into one
                 // record per mix, each holding only its matching children; e.g. 3 HD MP3 plus 2 SD
                 // MP4 children give two playlist records of 3 and 2.
-                if (hdChildrenCount > 1)
+                if (childGroupCount > 1)
                 {
-                    foreach (var playlistGroup in hdChildren!)
+                    foreach (var playlistGroup in childGroups!)
                     {
                         // A failed record is skipped so one bad entry does not stop the rest.
                         ActionHelper.SafeCall(() => mediaSources.Add(new JsonMediaSourceInfo(
