@@ -110,8 +110,8 @@ namespace Brilenex.Logic.Shutdown
                 .Where(w => w is MediaTaskPlaylistDecorator && w.Children?.Count > 0)
                 .SelectMany(w => w.Children)
               )
-            .Where(w => w is MediaTaskSingleDecorator && ((MediaTaskSingleDecorator) w).Status != MediaTaskStatus.Done &&
-                        ((MediaTaskSingleDecorator) w).State != MediaTaskState.Pause &&
+            .Where(w => w is MediaTaskSingleDecorator && w.Status != MediaTaskStatus.Done &&
+                        w.State != MediaTaskState.Pause &&
                         ((MediaTaskSingleDecorator) w).CanPause())
             .ToList();
 
