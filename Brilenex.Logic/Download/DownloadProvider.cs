@@ -478,8 +478,7 @@ namespace Brilenex.Logic.Download
             if (responseTryResult.IsFaulted ||
                 (responseTryResult.Value is VideoCheckResponse videoResponse && videoResponse.IsBanned))
             {
-                var exception = new MediaSourceException(url, $"{MediaSourceHostType.YouTube} video error");
-                throw exception;
+                throw new MediaSourceException(url, $"{MediaSourceHostType.YouTube} video error");
             }
         }
 
@@ -501,9 +500,7 @@ namespace Brilenex.Logic.Download
                 return downloadMediaInfo.AudioStream.DownloadUrl.Contains("&n=");
             }
 
-            var result =downloadMediaInfo.VideoStream?.DownloadUrl?.Contains("&n=");
-
-            return result ?? false;
+            return downloadMediaInfo.VideoStream?.DownloadUrl?.Contains("&n=") ?? false;
         }
 
         /// <summary>
