@@ -181,10 +181,9 @@ namespace Brilenex.Logic.Download
 
         public string GetCopyFilename(string title, string videoId, string directory, ConversionFormat extension, string copySuffixText = " - Copy ")
         {
-            string path = directory;
             title = GetCorrectTitle(title, videoId);
             string format = extension.ToString();
-            string target = Path.Combine(path, title + "." + format);
+            string target = Path.Combine(directory, title + "." + format);
 
             if (target.Length > 259)
             {
@@ -193,7 +192,7 @@ namespace Brilenex.Logic.Download
                 // path removes 14 characters.
                 int over = target.Length - 259;
                 title = title.Substring(0, title.Length - over - 3) + "...";
-                target = Path.Combine(path, title + "." + format);
+                target = Path.Combine(directory, title + "." + format);
             }
 
             int i = 1;
@@ -202,7 +201,7 @@ namespace Brilenex.Logic.Download
             {
                 // Copies are named like "Title - Copy (1).mp4", then "(2)", and so on.
                 string mid = $"{copySuffixText}({i})";
-                target = Path.Combine(path, title + mid + "." + format);
+                target = Path.Combine(directory, title + mid + "." + format);
 
                 if (target.Length > 259)
                 {
@@ -210,7 +209,7 @@ namespace Brilenex.Logic.Download
                     // The shortened title is kept for later iterations, so trimming accumulates as
                     // the suffix grows.
                     title = title.Substring(0, title.Length - over - 3) + "...";
-                    target = Path.Combine(path, title + mid + "." + format);
+                    target = Path.Combine(directory, title + mid + "." + format);
                 }
 
                 i++;
