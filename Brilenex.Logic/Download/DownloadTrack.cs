@@ -242,10 +242,10 @@ namespace Brilenex.Logic.Download
                 // Progress covers both streams together. For example, 30 MB done of 120 MB total
                 // gives 25.
                 var downloaded = (_videoStream?.DownloadProgress.BytesDownloaded ?? 0) + (_audioStream?.DownloadProgress.BytesDownloaded ?? 0);
-                var bytes = (_videoStream?.DownloadProgress.FileSize ?? 0) + (_audioStream?.DownloadProgress.FileSize ?? 0);
+                var totalFileSize = (_videoStream?.DownloadProgress.FileSize ?? 0) + (_audioStream?.DownloadProgress.FileSize ?? 0);
 
                 // Zero total sizes throw a division error here, which the catch below absorbs.
-                var progress = (int)(downloaded * 100 / bytes);
+                var progress = (int)(downloaded * 100 / totalFileSize);
 
                 OnProgressChanged(progress);
             }
