@@ -18,21 +18,21 @@ namespace Brilenex.Logic.Parsers
 
       // Regex.Split with capture groups returns the captured artist and song, plus empty outer
       // pieces that are filtered below.
-      string[] songMatchArray = Regex.Split(
+      string[] dashSongMatchArray = Regex.Split(
         newTitle, 
         @"^([a-zA-Z0-9!\'\`\+\(\)\[\]\s.,]+)\s?-\s?(.+)$",
         RegexOptions.IgnorePatternWhitespace);
 
-      string[] songMatchArray2 = Regex.Split(
+      string[] colonSongMatchArray = Regex.Split(
         newTitle,
         @"^([a-zA-Z0-9!\'\`\+\(\)\[\]\s.,]+)\s?:\s?(.+)$",
         RegexOptions.IgnorePatternWhitespace);
 
       // The dash form wins when both patterns match.
-      if (songMatchArray.Length > 1 || songMatchArray2.Length > 1)
+      if (dashSongMatchArray.Length > 1 || colonSongMatchArray.Length > 1)
       {
         string[] songMatchArrayFinal = 
-          (songMatchArray.Length > 1 ? songMatchArray : songMatchArray2)
+          (dashSongMatchArray.Length > 1 ? dashSongMatchArray : colonSongMatchArray)
           .Where(x => !x.IsNullOrEmpty())
           .ToArray();//remove all empty and null strings from array
 
