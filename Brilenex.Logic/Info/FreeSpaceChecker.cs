@@ -25,14 +25,14 @@ namespace Brilenex.Logic.Info
 
             if (_diskFreeSpaceProvider.DriveFreeBytes(folder, out var dirFreeSpace))
             {
-                var executorsList = _directoryProvider.GetFiles(folder).Where(w => w.EndsWith(".exe")).ToList();
+                var exeFiles = _directoryProvider.GetFiles(folder).Where(w => w.EndsWith(".exe")).ToList();
 
-                if (dirFreeSpace < MinimumFreeSpaceForApplicationWithYtdl && executorsList.Count >= 2)
+                if (dirFreeSpace < MinimumFreeSpaceForApplicationWithYtdl && exeFiles.Count >= 2)
                 {
                     return false;
                 }
 
-                if (dirFreeSpace < MinimumFreeSpaceForApplicationWithoutYtdl && executorsList.Count < 2)
+                if (dirFreeSpace < MinimumFreeSpaceForApplicationWithoutYtdl && exeFiles.Count < 2)
                 {
                     return false;
                 }
